@@ -1,0 +1,110 @@
+using UnityEngine;
+using System.Collections;
+
+public class Reconstrain : MonoBehaviour
+{
+    public Constraint[] constraints;
+
+    int constraintIndex = 0;
+
+    Disassemble dis;
+
+    protected void Start()
+    {
+        dis = GetComponent<Disassemble>();
+    }
+
+    public Constraint GetCurrentConstraint()
+    {
+        if (constraints.Length == 0 || constraintIndex > constraints.Length - 1)
+            return null;
+
+        return constraints[constraintIndex];
+    }
+
+    public void OnDetach()
+    {
+        StartCoroutine(OnConstraint(ConstraintCondition.Detach));
+    }
+
+    public void OnLinkedMovement(float tempDistanceMoved)
+    {
+        if (constraintIndex < constraints.Length)
+        {
+            if (constraints[constraintIndex].constrainCondition == ConstraintCondition.OnMove)
+            {
+                if (dis.constrainMinDistance != 0 && tempDistanceMoved <= dis.constrainMinDistance ||
+                    dis.constrainDistance != 0 && tempDistanceMoved >= dis.constrainDistance)
+                {
+                    dis.ResetProgressTransform();
+                    StartCoroutine(OnConstraint(ConstraintCondition.Disassembled));
+                }
+            }
+        }
+    }
+
+    public void OnLinkedRotation(float tempDistanceRotated)
+    {
+        if (constraintIndex < constraints.Length)
+        {
+            if (constraints[constraintIndex].constrainCondition == ConstraintCondition.OnMove)
+            {
+                if (dis.rotationMinAngle != 0 && tempDistanceRotated <= dis.rotationMinAngle ||
+                    dis.rotationAngle != 0 && tempDistanceRotated >= dis.rotationAngle)
+                {
+                    dis.ResetProgressTransform();
+                    StartCoroutine(OnConstraint(ConstraintCondition.Disassembled));
+                }
+            }
+        }
+    }
+
+    public void OnLinkedDisassemble(DisassembleState distate)
+    {
+        if (distate == DisassembleState.Disassembled && constraintIndex < constraints.Length
+            && constraints[constraintIndex].constrainCondition == ConstraintCondition.LinkedDisassemble)
+        {
+            StartCoroutine(OnConstraint(ConstraintCondition.LinkedDisassemble));
+        }
+    }
+
+    IEnumerator OnConstraint(ConstraintCondition constrainTrigger)
+    {
+        yield return new WaitForEndOfFrame();
+        if (constraintIndex < constraints.Length)
+        {
+            if (constraints[constraintIndex].constrainCondition == constrainTrigger)
+            {
+                SetDisassemble(constraints[constraintIndex]);
+                ++constraintIndex;
+            }
+        }
+        yield return 0;
+    }
+
+    void SetDisassemble(Constraint cons)
+    {
+        dis.ResetProgressTransform();
+        dis.constrainDirection = cons.constrainDirection;
+        dis.constrainMandatory = cons.constrainMandatory;
+        dis.constrainMinDistance = cons.constrainMinDistance;
+        dis.constrainDistance = cons.constrainDistance;
+
+        dis.rotationDirection = cons.rotationDirection;
+        dis.rotationMandatory = cons.rotationMandatory;
+        dis.rotationMinAngle = cons.rotationMinAngle;
+        dis.rotationAngle = cons.rotationAngle;
+
+        dis.freeRotation = cons.freeRotation;
+
+        dis.disassembleOnExceedMinConstraint = cons.disassembleOnExceedMinConstraint;
+        dis.disassembleOnExceedConstraint = cons.disassembleOnExceedConstraint;
+        dis.renableCollisionsOnDisassemble = cons.renableCollisionsOnDisassemble;
+        dis.canDisassemble = cons.canDisassemble;
+
+        if (cons.setDisassembleState)
+            dis.disassembleState = cons.disassembleState;
+        if (cons.setDisassembleSound)
+            dis.disassembleSound = cons.disassembleSound;
+    }
+}

@@ -1,0 +1,130 @@
+using UnityEngine;
+using PrinoDex.Utilities;
+
+public class TouchAnim : MonoBehaviour
+{
+    public bool highlightOnSelect = true;
+
+    int dir = 0;
+    int selectedReferenceCount = 0;
+    Color selectedColor;
+    Color matColor;
+
+    public Color CurrentColor { get { return matColor; } }
+
+    protected void Start()
+	{
+    }
+
+    void OnDestroy()
+    {
+        OnDeselected();
+    }
+
+    public bool GetSelected()
+    {
+        return selectedReferenceCount > 0;
+    }
+
+    public void RefreshMaterials(int materialIndex, Material mat)
+    {
+    }
+
+    public void OnSelected()
+    {
+        ++selectedReferenceCount;
+        GameManager.GetInstance().EnableTimer(true);
+
+        if (!highlightOnSelect)
+            return;
+
+        if (GetComponent<RopeRenderer>())
+        {
+            GlowController.RegisterObject(GetComponent<RopeRenderer>().Renderer);
+        }
+
+        GlowController.RegisterObject(GetComponent<Renderer>());
+
+        Disassemble dis = GetComponent<Disassemble>();
+        if (!dis || (dis && dis.CanDrag()))
+        {
+            selectedColor = Color.green;
+        }
+        else
+        {
+            selectedColor = Color.red;
+        }
+
+        matColor = selectedColor;       // This is for the stationary part.
+        dir = -1;
+
+        foreach (Transform ttt in transform)
+        {
+            TouchAnimLinked tttAnim = ttt.gameObject.GetComponent<TouchAnimLinked>();
+            if (tttAnim)
+            {
+                tttAnim.OnLinkedSelected(selectedColor);
+            }
+        }
+    }
+
+    public void OnDeselected()
+    {
+        if (selectedReferenceCount > 0)
+        {
+            --selectedReferenceCount;
+
+            if (!highlightOnSelect)
+                return;
+
+            if (GetComponent<RopeRenderer>())
+            {
+                GlowController.DeregisterObject(GetComponent<RopeRenderer>().Renderer);
+            }
+
+            GlowController.DeregisterObject(GetComponent<Renderer>());
+
+            foreach (Transform ttt in transform)
+            {
+                TouchAnimLinked tttAnim = ttt.gameObject.GetComponent<TouchAnimLinked>();
+                if (tttAnim)
+                {
+                    tttAnim.OnLinkedDeselected();
+                }
+            }
+        }
+    }
+
+    protected void Update()
+    {
+        if (selectedReferenceCount > 0 && highlightOnSelect)
+        {
+            float ttt;
+            if(selectedColor == Color.green)
+            {
+                ttt = matColor.g;
+            }
+            else
+            {
+                ttt = matColor.r;
+            }
+            if (ttt < 0.25)
+            {
+                dir = 1;
+            }
+            else if (ttt > 0.8)
+            {
+                dir = -1;
+            }
+            if (selectedColor == Color.green)
+            {
+                matColor.g += dir * Time.deltaTime * 0.7f;
+            }
+            else
+            {
+                matColor.r += dir * Time.deltaTime * 0.7f;
+            }
+        }
+    }
+
+}
