@@ -1,5 +1,11 @@
 using UnityEngine;
 
+public enum LinkedMovementMode
+{
+	Translation,
+	Rotation
+};
+
 [AddComponentMenu("Objects/ButtonSlideSwitch")]
 public class ButtonSlideSwitch : MonoBehaviour {
 	public bool isOn;

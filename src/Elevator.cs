@@ -1,5 +1,14 @@
 using UnityEngine;
 
+public enum ElevatorState
+{
+    Stopped,
+    MovingUp,
+    MovingDown,
+    LandingUp,
+    LandingDown
+};
+
 [AddComponentMenu("Objects/Elevator")]
 public class Elevator : MonoBehaviour
 {

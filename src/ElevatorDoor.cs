@@ -1,5 +1,13 @@
 using UnityEngine;
 
+public enum ElevatorDoorState
+{
+    Closed,
+    Opening,
+    Open,
+    Closing
+};
+
 [AddComponentMenu("Objects/Elevator Door")]
 public class ElevatorDoor : MonoBehaviour
 {

@@ -123,7 +123,7 @@ public class GameManager
         // part itself.
         Disassemble[] disassembles = UnityEngine.Object.FindObjectsOfType(typeof(Disassemble)) as Disassemble[];
         foreach (Disassemble dis in disassembles) {
-            if (!dis.isOptional && dis.GetDisassembleState() == Disassemble.DisassembleState.assembled)
+            if (!dis.isOptional && dis.GetDisassembleState() == DisassembleState.Assembled)
             {
                 // Inactive parts are still counted; they are only logged as errors.
                 if (!dis.gameObject.activeSelf)

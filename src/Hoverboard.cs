@@ -200,7 +200,7 @@ public class Hoverboard : MonoBehaviour
 		canOn = false;
 		foreach (HoverboardWheel wheel in wheels)
 		{
-			if (wheel.isDriveWheel && wheel.wheel.GetDisassembleState() == DisassembleState.Normal)
+			if (wheel.isDriveWheel && wheel.wheel.GetDisassembleState() == DisassembleState.Assembled)
 			{
 				canOn = true;
 				break;
@@ -261,7 +261,7 @@ public class Hoverboard : MonoBehaviour
 	
 				foreach (HoverboardWheel wheel in wheels)
 				{
-					if (wheel.wheel.GetDisassembleState() == DisassembleState.Normal)
+					if (wheel.wheel.GetDisassembleState() == DisassembleState.Assembled)
 					{
 						float leftRotMultiplier = 1;
 						float rightRotMultiplier = 1;
@@ -329,7 +329,7 @@ public class Hoverboard : MonoBehaviour
 	
 	public void OnLinkedDisassemble(DisassembleState distate)
 	{
-		if (distate != DisassembleState.Normal)
+		if (distate != DisassembleState.Assembled)
 		{
 			isOn = false;
 			canOn = false;

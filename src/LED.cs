@@ -58,7 +58,7 @@ public class LED : MonoBehaviour
 	
 	public void OnLinkedDisassemble(DisassembleState distate)
 	{
-		if (distate != DisassembleState.Normal)
+		if (distate != DisassembleState.Assembled)
 		{	
 			// On() checks canOn itself, so it runs here before canOn is cleared. Off() has no such
 			// check.

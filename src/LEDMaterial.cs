@@ -76,7 +76,7 @@ public class LEDMaterial : MonoBehaviour
 	
 	public void OnLinkedDisassemble(DisassembleState distate)
 	{
-		if (distate != DisassembleState.Normal)
+		if (distate != DisassembleState.Assembled)
 		{					
 			Off();
 			canOn = false;

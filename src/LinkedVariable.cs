@@ -6,6 +6,12 @@
  */
 using UnityEngine;
 
+public enum LinkedCondition
+{
+	Rotation,
+	Movement
+};
+
 public class LinkedVariable : MonoBehaviour {
 	
 	public LinkedCondition linkedCondition;

@@ -203,7 +203,7 @@ public class Motor : MonoBehaviour
 
     public void OnLinkedDisassemble(DisassembleState distate)
     {
-        if (distate != DisassembleState.NotDisassembled)
+        if (distate != DisassembleState.Assembled)
         {
             StartCoroutine(Off());
             canOn = false;

@@ -56,7 +56,7 @@ public class ParticleLinked : MonoBehaviour
 
     public void OnLinkedDisassemble(DisassembleState distate)
     {
-        if (distate != DisassembleState.NotDisassembled)
+        if (distate != DisassembleState.Assembled)
         {
             StartCoroutine(Off());
             canOn = false;

@@ -62,7 +62,7 @@ public class PhoneKeypad : MonoBehaviour {
 	
 	public void OnLinkedDisassemble(DisassembleState distate)
 	{
-		if (distate != DisassembleState.NotDisassembled)
+		if (distate != DisassembleState.Assembled)
 		{
 			canOn = false;
 

@@ -91,7 +91,7 @@ public class ProjectileLauncher : MonoBehaviour
 
     public void OnLinkedDisassemble(DisassembleState distate)
     {
-        if (distate != DisassembleState.NotDisassembled)
+        if (distate != DisassembleState.Assembled)
         {
             canOn = false;
         }

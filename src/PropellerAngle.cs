@@ -38,7 +38,7 @@ public class PropellerAngle : MonoBehaviour
 	
 	public void OnLinkedDisassemble (DisassembleState distate)
 	{
-		if (distate != DisassembleState.NotDisassembled)
+		if (distate != DisassembleState.Assembled)
 		{
 			canOn = false;
 		}

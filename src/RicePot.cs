@@ -59,7 +59,7 @@ public class RicePot : MonoBehaviour
             Destroy(riceWater);
 
             // check if rice is not disassembled or malleting
-            if (rawDis.GetDisassembleState() == DisassembleState.NotDisassembled)
+            if (rawDis.GetDisassembleState() == DisassembleState.Assembled)
             {
                 // show cooked rice instead of raw rice
                 Destroy(rawRice);

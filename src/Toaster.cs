@@ -93,7 +93,7 @@ public class Toaster : MonoBehaviour {
     }
 
     public void OnLinkedDisassemble(DisassembleState distate) {
-        if (distate != DisassembleState.Normal) {
+        if (distate != DisassembleState.Assembled) {
             PopToaster();
         }
     }

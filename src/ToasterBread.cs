@@ -61,7 +61,7 @@ public class ToasterBread : MonoBehaviour {
     /// Any state other than Normal turns the bread off and keeps it from browning again.
     /// </summary>
     public void OnLinkedDisassemble(DisassembleState distate) {
-        if (distate != DisassembleState.Normal) {
+        if (distate != DisassembleState.Assembled) {
             isOn = false;
             canOn = false;
         }

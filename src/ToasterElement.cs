@@ -68,7 +68,7 @@ public class ToasterElement : MonoBehaviour {
     /// once canOn is false.
     /// </summary>
     public void OnLinkedDisassemble(DisassembleState distate) {
-        if (distate != DisassembleState.Normal) {
+        if (distate != DisassembleState.Assembled) {
             OnLinkedTouch(false);
             canOn = false;
         }

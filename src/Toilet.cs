@@ -82,7 +82,7 @@ public class Toilet : MonoBehaviour {
         // angle. With maxVolume 10 and the tap's onAngle 5, a volume of 4 gives 6 and opens the
         // tap, while a volume of 6 gives 4 and closes it. Once the float ball is removed, the tap
         // keeps whatever state it last had.
-        if (floatBall.GetComponent<Disassemble>().GetDisassembleState() == DisassembleState.Normal) {
+        if (floatBall.GetComponent<Disassemble>().GetDisassembleState() == DisassembleState.Assembled) {
             floatArm.SendMessage("OnLinkedMovement", cisternheight, SendMessageOptions.DontRequireReceiver);
             tap.SendMessage("OnLinkedRotation", cistern.maxVolume - cisternheight, SendMessageOptions.DontRequireReceiver);
         }

@@ -28,6 +28,9 @@ public class TouchAnim : MonoBehaviour
 
     public void RefreshMaterials(int materialIndex, Material mat)
     {
+        Material[] materials = GetComponent<Renderer>().materials;
+        materials[materialIndex] = mat;
+        GetComponent<Renderer>().materials = materials;
     }
 
     public void OnSelected()

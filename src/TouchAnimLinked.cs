@@ -21,6 +21,9 @@ public class TouchAnimLinked : MonoBehaviour
 
     public void RefreshMaterials(int materialIndex, Material mat)
     {
+        Material[] materials = GetComponent<Renderer>().materials;
+        materials[materialIndex] = mat;
+        GetComponent<Renderer>().materials = materials;
     }
 
     public void OnLinkedSelected(Color selectedColor)

@@ -76,7 +76,7 @@ public class Train : MonoBehaviour {
         canOn = false;
         foreach (CarWheel wheel in wheels) {
             //at least one drive wheel MUST be there
-            if (wheel.isDriveWheel && wheel.wheel.GetDisassembleState() == DisassembleState.Normal) {
+            if (wheel.isDriveWheel && wheel.wheel.GetDisassembleState() == DisassembleState.Assembled) {
                 canOn = true;
                 break;
             }
@@ -130,7 +130,7 @@ public class Train : MonoBehaviour {
                 transform.Translate(relativeVelocity, Space.World);
 
                 foreach (CarWheel wheel in wheels) {
-                    if (wheel.wheel.GetDisassembleState() == DisassembleState.Normal) {
+                    if (wheel.wheel.GetDisassembleState() == DisassembleState.Assembled) {
                         // Rolled distance divided by radius gives radians, converted to degrees
                         // and signed by travel along forwardDirection. A 0.01 step on a wheel of
                         // radius 0.05 turns it by 0.2 rad, about 11.5°.

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Lifts its object's Rigidbody while it is under waterLevel, the more the deeper it is.
+/// </summary>
+public class Buoyancy : MonoBehaviour
+{
+	public float waterLevel = 0.0f;
+
+	void FixedUpdate()
+	{
+		Rigidbody rb = GetComponent<Rigidbody>();
+		float depth = waterLevel - transform.position.y;
+		if (rb && depth > 0)
+			rb.AddForce(-Physics.gravity * (1 + depth), ForceMode.Acceleration);
+	}
+}
