@@ -229,7 +229,7 @@ public class GameManager
 
     public string GetEndTimeString () {
         int min = (int)(endTime / 60.0f);
-        int sec = (int)(endTime % 60.0f);
+        float sec = endTime % 60.0f;
         if (min > 59) {
             min = 59;
             sec = 59;

@@ -29,7 +29,7 @@ public class Uprighter : MonoBehaviour
 
     public void OnLinkedDisassemble(DisassembleState distate)
     {
-        if (distate != DisassembleState.Disassembled)
+        if (distate != DisassembleState.Assembled)
         {
             canOn = false;
         }
