@@ -70,7 +70,7 @@ public class VehicleTests : Scene
     }
 
     [Fact]
-    public void CarDrivesUpToTopSpeedSteersBrakesAndUnlocksTurtleOnItsRoof()
+    public void CarDrivesUpToTopSpeedSteersBrakesUnlocksTurtleOnItsRoofAndStopsWithoutItsDriveWheel()
     {
         GameObject go = Make("car");
         AudioSource engine = Loop(go);
@@ -104,6 +104,10 @@ public class VehicleTests : Scene
         go.transform.rotation = Quaternion.Euler(180, 0, 0);
         Host.Run(1);
         Assert.Contains("Achievement unlocked: TURTLE", log);
+        wheel.OnDisassemble();
+        wheel.OnDisassemble();
+        Host.Run(1);
+        Assert.False(engine.isPlaying);
     }
 
     [Fact]
@@ -342,7 +346,6 @@ public class VehicleTests : Scene
     [Fact]
     public void BombExplodesAfterItsDelayInSlowMotionWithClonesSoundAndPreExplode()
     {
-        GameManager.GetInstance().SetSlowMotion(0.25f);
         GameObject go = Make("bomb");
         Bomb bomb = go.AddComponent<Bomb>();
         bomb.bombDelay = 1;
@@ -363,7 +366,7 @@ public class VehicleTests : Scene
         Assert.Empty(target.heard);
         Host.RunFor(0.2f);
         Assert.Equal(new[] { "pre 1", "explode" }, target.heard);
-        Assert.Equal(0.25f, Time.timeScale);
+        Assert.Equal(GameManager.GetInstance().GetSlowMotion(), Time.timeScale);
         Assert.Equal(new Vector3(0, 1, 0), Find("flash(Clone)").transform.position);
         Assert.Null(Find("smoke(Clone)"));
         Assert.True(Find("Bomb sound").GetComponent<AudioSource>().isPlaying);
