@@ -84,40 +84,11 @@ namespace UnityEngine
                 + (-2f * u3 + 3f * u2) * k1.value + (u3 - u2) * dt * k1.inTangent;
         }
 
-        // Adds a key with a smooth tangent (slope between its neighbours); returns its index, or -1 if a key already has that time.
-        public int AddKey(float time, float value)
-        {
-            int i = 0;
-            while (i < m_Keys.Length && m_Keys[i].time < time)
-            {
-                i++;
-            }
-            if (i < m_Keys.Length && m_Keys[i].time == time)
-            {
-                return -1;
-            }
-            Keyframe[] k = new Keyframe[m_Keys.Length + 1];
-            Array.Copy(m_Keys, 0, k, 0, i);
-            Array.Copy(m_Keys, i, k, i + 1, m_Keys.Length - i);
-            float tPrev = i > 0 ? m_Keys[i - 1].time : time;
-            float vPrev = i > 0 ? m_Keys[i - 1].value : value;
-            float tNext = i < m_Keys.Length ? m_Keys[i].time : time;
-            float vNext = i < m_Keys.Length ? m_Keys[i].value : value;
-            float slope = tNext > tPrev ? (vNext - vPrev) / (tNext - tPrev) : 0f;
-            k[i] = new Keyframe(time, value, slope, slope);
-            m_Keys = k;
-            return i;
-        }
-
         public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
             return new AnimationCurve(new Keyframe(timeStart, valueStart, slope, slope), new Keyframe(timeEnd, valueEnd, slope, slope));
         }
 
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
     }
 }

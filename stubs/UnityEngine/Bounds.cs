@@ -24,12 +24,6 @@ namespace UnityEngine
             set { m_Extents = value * 0.5f; }
         }
 
-        public Vector3 extents
-        {
-            get { return m_Extents; }
-            set { m_Extents = value; }
-        }
-
         public Vector3 min
         {
             get { return m_Center - m_Extents; }
@@ -75,11 +69,5 @@ namespace UnityEngine
             Encapsulate(bounds.max);
         }
 
-        // Squared distance from the point to the box (0 inside).
-        public float SqrDistance(Vector3 point)
-        {
-            Vector3 d = point - Vector3.Max(min, Vector3.Min(max, point));
-            return d.sqrMagnitude;
-        }
     }
 }

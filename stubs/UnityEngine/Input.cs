@@ -20,9 +20,7 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
         public int tapCount { get; set; }
     }
@@ -49,7 +47,6 @@ namespace UnityEngine
             return axes.TryGetValue(axisName, out float value) ? value : 0;
         }
 
-        public static bool GetButton(string buttonName) { return buttons.Contains(buttonName); }
         public static bool GetButtonDown(string buttonName) { return buttonsDown.Contains(buttonName); }
         public static bool GetButtonUp(string buttonName) { return buttonsUp.Contains(buttonName); }
 
@@ -58,8 +55,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
         public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         public static Touch GetTouch(int index)
         {

@@ -25,10 +25,8 @@ namespace UnityEngine
         public static float Exp(float power) { return MathF.Exp(power); }
         public static float Log(float f) { return MathF.Log(f); }
         public static float Floor(float f) { return MathF.Floor(f); }
-        public static float Ceil(float f) { return MathF.Ceiling(f); }
         // Halves round to the even number, as in Unity.
         public static float Round(float f) { return MathF.Round(f); }
-        public static int FloorToInt(float f) { return (int)MathF.Floor(f); }
         public static int CeilToInt(float f) { return (int)MathF.Ceiling(f); }
         public static int RoundToInt(float f) { return (int)MathF.Round(f); }
 
@@ -83,12 +81,6 @@ namespace UnityEngine
         }
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
-
-        public static float InverseLerp(float a, float b, float value)
-        {
-            return a != b ? Clamp01((value - a) / (b - a)) : 0f;
-        }
 
         public static float MoveTowards(float current, float target, float maxDelta)
         {
@@ -104,32 +96,11 @@ namespace UnityEngine
             return Clamp(t - MathF.Floor(t / length) * length, 0f, length);
         }
 
-        public static float PingPong(float t, float length)
-        {
-            t = Repeat(t, length * 2f);
-            return length - Math.Abs(t - length);
-        }
-
         // Shortest signed difference between two angles in degrees, in [-180, 180].
         public static float DeltaAngle(float current, float target)
         {
             float d = Repeat(target - current, 360f);
             return d > 180f ? d - 360f : d;
-        }
-
-        public static float LerpAngle(float a, float b, float t)
-        {
-            return a + DeltaAngle(a, b) * Clamp01(t);
-        }
-
-        public static float MoveTowardsAngle(float current, float target, float maxDelta)
-        {
-            float d = DeltaAngle(current, target);
-            if (-maxDelta < d && d < maxDelta)
-            {
-                return target;
-            }
-            return MoveTowards(current, current + d, maxDelta);
         }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)

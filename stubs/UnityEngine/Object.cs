@@ -65,12 +65,6 @@ namespace UnityEngine
                 Host.ScheduleDestroy(obj, Time.time + t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj)
-                Host.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
         }
@@ -537,11 +531,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             Host.StopCoroutine(this, methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Host.StopCoroutines(this);
         }
 
         public void Invoke(string methodName, float time)

@@ -87,7 +87,6 @@ namespace UnityEngine
         float EmitEnd { get { return Math.Min(stoppedAt, loopValue ? float.PositiveInfinity : durationValue); } }
 
         public bool isPlaying { get { return started && !paused && Elapsed < EmitEnd; } }
-        public bool isStopped { get { return !isPlaying && !paused && !IsAlive(false); } }
 
         public float time
         {

@@ -44,10 +44,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static int targetFrameRate { get; set; } = -1;
 
-        public static void Quit()
-        {
-        }
-
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
             logMessageReceived?.Invoke(condition, stackTrace, type);
@@ -112,12 +108,8 @@ namespace UnityEngine
         public static void SetFloat(string key, float value) { values[key] = value; }
         public static void SetString(string key, string value) { values[key] = value; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
         public static void DeleteAll() { values.Clear(); }
 
-        public static void Save()
-        {
-        }
     }
 
     // Each call writes a line to the console and raises Application.logMessageReceived.
@@ -136,13 +128,6 @@ namespace UnityEngine
         public static void LogError(object message)
         {
             Write(message, "Error: ", LogType.Error);
-        }
-
-        public static void LogException(Exception exception)
-        {
-            string condition = exception.GetType().Name + ": " + exception.Message;
-            Console.Out.WriteLine("Exception: " + condition);
-            Application.RaiseLog(condition, exception.StackTrace ?? "", LogType.Exception);
         }
 
         public static void DrawLine(Vector3 start, Vector3 end, Color color)

@@ -90,16 +90,6 @@ namespace UnityEngine
             get { return parentValue ? parentValue.root : this; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public Transform Find(string name)
         {
             foreach (Transform child in children)
@@ -186,16 +176,6 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 direction)
         {
             return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            return rotation * Vector3.Scale(lossyScale, vector);
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            return DivideScale(Quaternion.Inverse(rotation) * vector, lossyScale);
         }
 
         public void Translate(Vector3 translation)
@@ -293,6 +273,5 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 anchoredPosition;
-        public Vector2 sizeDelta;
     }
 }
