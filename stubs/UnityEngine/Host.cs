@@ -336,29 +336,8 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.done = true;
-        }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines)
-            {
-                if (c.owner == owner && c.routine == routine)
-                    c.done = true;
-            }
-        }
 
-        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine c in coroutines)
-            {
-                if (c.owner == owner && c.routine.GetType().Name.Contains("<" + methodName + ">"))
-                    c.done = true;
-            }
-        }
 
         internal static void StopCoroutines(MonoBehaviour owner)
         {
@@ -379,10 +358,6 @@ namespace UnityEngine
             invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invocations.Any(i => i.owner == owner && i.method == method);
-        }
 
         static void RunInvokes()
         {

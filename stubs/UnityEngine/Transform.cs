@@ -85,11 +85,6 @@ namespace UnityEngine
             set { SetParent(value, true); }
         }
 
-        public Transform root
-        {
-            get { return parentValue ? parentValue.root : this; }
-        }
-
         public Transform Find(string name)
         {
             foreach (Transform child in children)
