@@ -58,8 +58,6 @@ public class Blender : MonoBehaviour {
 	
 	public IEnumerator OnLinkedRotation(float angle)
 	{
-		if(dis && dis.GetDisassembleState()==DisassembleState.Disassembled)
-			yield break;
 		if(!canOn)
 			yield break;
 		//adjust to greater than 0 as your needs (small vals not be detected)

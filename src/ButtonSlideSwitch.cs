@@ -96,10 +96,11 @@ public class ButtonSlideSwitch : MonoBehaviour {
 		DoLinkedMovement( 0.0f);
 	}
 
-	// LOOK: disassembly doesn't work with linked object
+	// Taken apart, by its own part or a linked one, the switch turns off in either mode and stays locked.
 	public void OnLinkedDisassemble(DisassembleState distate) {
 		if (distate == DisassembleState.Disassembled) {
-			OnLinkedMovement(0);
+			dis = null;
+			DoLinkedMovement(0);
 			canOn = false;
 		}
 	}

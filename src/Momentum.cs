@@ -161,7 +161,7 @@ public class Momentum : MonoBehaviour
 			return;
 		
 		isDragging = false;
-		initialVelocity = speedMultiplier * velocity;
+		initialVelocity = velocity;
 		
 		if(System.Math.Abs(velocity) > 0 && momentumAudioSrc)
 		{

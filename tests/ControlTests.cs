@@ -125,6 +125,38 @@ public class ControlTests : Scene
         Assert.Equal(new[] { "move 0.6", "touch True", "move 0.1", "touch False" }, ear.heard);
     }
 
+
+    [Fact]
+    public void ButtonSlideSwitchTurnsOffAndLocksWhenItsOwnPartOrItsHousingComesOff()
+    {
+        Disassemble track = Add<Disassemble>("slider");
+        track.constrainDirection = Vector3.right;
+        track.constrainDistance = 1;
+        ButtonSlideSwitch slide = track.gameObject.AddComponent<ButtonSlideSwitch>();
+        slide.onDistance = 0.5f;
+        slide.offDistance = 0.2f;
+        slide.touchListeners = Ears(out Ear ear);
+        ButtonSlideSwitch rotary = Add<ButtonSlideSwitch>("rotary");
+        rotary.linkedMovementMode = LinkedMovementMode.Rotation;
+        rotary.onDistance = 30;
+        rotary.offDistance = 10;
+        Disassemble housing = Add<Disassemble>("housing");
+        housing.listeners = new[] { rotary.gameObject };
+        Host.Run(1);
+
+        rotary.OnLinkedRotation(45);
+        track.StartDrag(Vector3.zero);
+        track.DoDrag(new Vector3(0.6f, 0, 0));
+        track.DoDrag(new Vector3(1.1f, 0, 0));
+        housing.OnDisassemble();
+        housing.OnDisassemble();
+        Assert.False(slide.isOn);
+        Assert.Equal("touch False", ear.heard.Last());
+        Assert.False(rotary.isOn);
+        rotary.OnLinkedRotation(45);
+        Assert.False(rotary.isOn);
+    }
+
     [Fact]
     public void LedSwitchesItsChildLightsAndFlaresAndGoesOffForGoodWhenTakenApart()
     {
@@ -259,6 +291,25 @@ public class ControlTests : Scene
         Host.RunFor(1);
         Assert.Equal(153.9f, m.transform.localEulerAngles.y, 1);
         Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
+    }
+
+
+    [Fact]
+    public void MomentumSoundStartsAtFullPitchWhateverTheSpeedMultiplier()
+    {
+        Momentum m = Add<Momentum>("wheel");
+        m.speedMultiplier = 2;
+        m.momentumSoundClip = new AudioClip("whirr", 1);
+        m.listeners = new GameObject[0];
+        Host.Run(1);
+
+        m.SendMessage("OnDragStart");
+        m.SendMessage("OnLinkedRotation", 30f);
+        Host.Run(5);
+        m.SendMessage("OnLinkedRotation", 45f);
+        m.SendMessage("OnDragStop");
+        Host.Run(1);
+        Assert.Equal(1f, Playing().pitch, 3);
     }
 
     [Fact]

@@ -99,6 +99,25 @@ public class MachineKitchenTests : MachineScene
         Assert.False(Sound("Blender sound").isPlaying);
     }
 
+
+    [Fact]
+    public void TheBlenderStopsWhenItsDrivePartComesOff()
+    {
+        Blender blade = Add<Blender>("blade");
+        Disassemble drive = blade.gameObject.AddComponent<Disassemble>();
+        blade.onSoundClip = Clip("click");
+        blade.motorSoundClip = Clip("motor");
+        Host.Run(1);
+
+        blade.SendMessage("OnLinkedRotation", -40f);
+        Host.RunFor(0.3f);
+        drive.OnDisassemble();
+        drive.OnDisassemble();
+        Host.RunFor(0.3f);
+        Assert.False(blade.on);
+        Assert.False(Sound("Blender sound").isPlaying);
+    }
+
     [Fact]
     public void AppleInTheRunningBlenderBurstsHidesAndUnlocksApple()
     {

@@ -245,6 +245,25 @@ public class MachineTests : MachineScene
         Assert.False(fan.on);
     }
 
+
+    [Fact]
+    public void HairDryerBackFromSpeed2SlowsTheFanTo400()
+    {
+        HairDryer dryer = Add<HairDryer>("dryer");
+        Motor fan = dryer.motor = Add<Motor>("fan");
+        fan.motorSoundClip = dryer.speed1Clip = Clip("low");
+        dryer.speed2Clip = Clip("high");
+        Host.Run(1);
+
+        dryer.SendMessage("OnSpeed1", true);
+        dryer.SendMessage("OnSpeed2", true);
+        Host.RunFor(0.5f);
+        Assert.Equal(800, fan.GetVelocity());
+        dryer.SendMessage("OnSpeed2", false);
+        Host.Run(1);
+        Assert.Equal(400, fan.GetVelocity());
+    }
+
     [Fact]
     public void ClockShowsTheCurrentTimeInItsFormat()
     {

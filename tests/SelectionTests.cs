@@ -129,4 +129,47 @@ public class SelectionTests : Scene
         Assert.Equal(DisassembleState.Disassembled, wing.GetDisassembleState());
         Assert.Contains("Achievement unlocked: CRASH", log);
     }
+
+    static ControllerGrabObject Hand(SteamVR_TrackedObject.EIndex index)
+    {
+        GameObject hand = Make("hand", Make("rig").transform);
+        hand.AddComponent<SteamVR_TrackedObject>().index = index;
+        ControllerGrabObject grab = hand.AddComponent<ControllerGrabObject>();
+        grab.sphereCast = hand.transform;
+        return grab;
+    }
+
+    [Fact]
+    public void APartLetGoIsDeselectedWhenTheHandMovesOn()
+    {
+        ControllerGrabObject grab = Hand(SteamVR_TrackedObject.EIndex.Device2);
+        SteamVR_Controller.Device device = SteamVR_Controller.Input(2);
+        Disassemble a = Part("a", Vector3.zero);
+        Part("b", new Vector3(2, 0, 0));
+        Host.Run(1);
+
+        device.hairTrigger = true;
+        Host.Run(2);
+        Assert.True(grab.isDragging);
+        device.hairTrigger = false;
+        Host.Run(2);
+        grab.transform.position = new Vector3(2, 0, 0);
+        Host.Run(1);
+        Assert.False(a.GetComponent<TouchAnim>().GetSelected());
+    }
+
+    [Fact]
+    public void APartGlowsUntilTheLastHandLeavesIt()
+    {
+        ControllerGrabObject one = Hand(SteamVR_TrackedObject.EIndex.Device2);
+        ControllerGrabObject two = Hand(SteamVR_TrackedObject.EIndex.Device3);
+        Disassemble g2 = Part("g2", Vector3.zero);
+        Part("g3", new Vector3(2, 0, 0));
+        Host.Run(1);
+
+        two.transform.position = new Vector3(2, 0, 0);
+        Host.Run(1);
+        Assert.True(g2.GetComponent<TouchAnim>().GetSelected());
+        Assert.True(GlowController.IsRegistered(g2.GetComponent<Renderer>()));
+    }
 }
