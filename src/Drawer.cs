@@ -5,7 +5,7 @@ public class Drawer : MonoBehaviour {
 
 	public AudioClip closeSoundClip;
 	Disassemble dis;
-	bool closed = false;
+	bool closed = true;
 
 	protected void Start() {
 		dis = GetComponent<Disassemble>();

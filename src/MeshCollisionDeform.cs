@@ -58,7 +58,7 @@ public class MeshCollisionDeform : MonoBehaviour {
 				// speed capped at maxCollisionStrength. At speed 3 with range 1 and max 10,
 				// vertices within 1 unit move 3 units.
 				if( (wv - cppoint).magnitude < Mathf.Clamp(velocity, 0, demolutionRange)){
-					vertices[v] += Mathf.Clamp(velocity, 0,  maxCollisionStrength) * cpdirection;
+					vertices[v] += Mathf.Clamp(velocity, 0,  maxCollisionStrength) * meshfilters[i].transform.InverseTransformDirection(cpdirection);
 					dirty = true;
 				}
 			}

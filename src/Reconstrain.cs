@@ -4,7 +4,6 @@ using System.Collections;
 public enum ConstraintCondition
 {
     OnMove,
-    Disassembled,
     LinkedDisassemble,
     Detach
 };

@@ -40,6 +40,7 @@ public class RiceCover : MonoBehaviour {
         dis.rotationAngle = 90;
         dis.rotationMandatory = true;
 		transform.Rotate (onRotate);
+        dis.ResetProgressTransform();
 		isClosed = false;
         initialOpen = true;
 		PlaySound(true);

@@ -557,6 +557,25 @@ public class ControlTests : Scene
         Near(new Vector3(0, 0.2f, -1), disc.transform.position);
     }
 
+
+    [Fact]
+    public void ObjectMoverPinsAPartInItsOwnAxesWhenPlacedTurned()
+    {
+        ObjectMover table = Add<ObjectMover>("turntable");
+        table.allowMovement = false;
+        table.transform.rotation = Quaternion.Euler(0, 30, 0);
+        table.gameObject.AddComponent<BoxCollider>().size = new Vector3(4, 4, 4);
+        Transform crumb = Make("crumb").transform;
+        crumb.position = new Vector3(1, 0, 0);
+        table.gameObjects = new[] { crumb.gameObject };
+        Host.Run(1);
+
+        Near(new Vector3(1, 0, 0), crumb.position);
+        table.transform.rotation = Quaternion.Euler(0, 120, 0);
+        Host.Run(1);
+        Near(new Vector3(0, 0, -1), crumb.position);
+    }
+
     [Fact]
     public void AchievementTrackersUnlockOnTheirConditionForTheirObjectOnly()
     {

@@ -157,7 +157,7 @@ public class PartRuleTests : PartRuleScene
     }
 
     [Fact]
-    public void BackRestIsFreedWithoutFrozenAxesOnceALinkedPartIsOff()
+    public void BackRestGrabbedBeforeIsFreedWithoutFrozenAxesOnceALinkedPartIsOff()
     {
         Disassemble rest = Held("backrest", Vector3.zero, 0, 20);
         PrepRigidbody prep = rest.gameObject.AddComponent<PrepRigidbody>();
@@ -168,6 +168,7 @@ public class PartRuleTests : PartRuleScene
         bolt.listeners = new[] { rest.gameObject };
         Host.Run(1);
 
+        Drag(rest, Vector3.zero);
         bolt.StartDrag(Vector3.zero);
         Assert.True(rest.StartDrag(Vector3.zero));
         Assert.Equal(DisassembleState.Disassembled, rest.GetDisassembleState());
@@ -365,7 +366,7 @@ public class PartRuleTests : PartRuleScene
         drawer.gameObject.AddComponent<Drawer>().closeSoundClip = new AudioClip("thud", 1);
         Host.Run(1);
 
-        Drag(drawer, Vector3.zero, Vector3.forward * 0.4f, Vector3.forward * 0.2f);
+        Drag(drawer, Vector3.zero, Vector3.forward * 0.05f, Vector3.forward * 0.4f, Vector3.forward * 0.2f);
         Assert.Equal(0, Playing("thud"));
         Drag(drawer, Vector3.zero, Vector3.back * 0.35f, Vector3.back * 0.4f);
         Assert.Equal(1, Playing("thud"));
