@@ -326,32 +326,13 @@ public class MachineKitchenTests : MachineScene
         Assert.False(lid.isClosed);
         Assert.True(dis.canDisassemble);
         Assert.Equal(80, Quaternion.Angle(Quaternion.identity, lid.transform.localRotation), 2);
-        lid.SendMessage("OnLinkedRotation", 30f);
-        lid.SendMessage("OnLinkedRotation", 0f);
+        Assert.True(dis.StartDrag(Vector3.up));
+        dis.DoDrag(Quaternion.AngleAxis(30, Vector3.right) * Vector3.up);
+        dis.DoDrag(Vector3.up);
+        dis.StopDrag();
         Assert.True(lid.isClosed);
         Assert.False(dis.canDisassemble);
         Assert.False(lid.buttonSwitch.isOn);
         Assert.True(lid.transform.localRotation == Quaternion.identity);
     }
-
-    [Fact]
-    public void ALidLiftedAfterThePopRestsShutWhenBroughtBack()
-    {
-        RiceCover lid = Add<RiceCover>("lid");
-        Disassemble dis = lid.gameObject.AddComponent<Disassemble>();
-        lid.onRotate = new Vector3(10, 0, 0);
-        lid.offRotate = new Vector3(-10, 0, 0);
-        lid.closeThreshold = 10;
-        lid.buttonSwitch = Add<ButtonSwitch>("button");
-        Host.Run(1);
-
-        lid.SendMessage("OnLinkedTouch", true);
-        Assert.True(dis.StartDrag(Vector3.up));
-        dis.DoDrag(Quaternion.AngleAxis(60, Vector3.right) * Vector3.up);
-        dis.DoDrag(Vector3.up);
-        dis.StopDrag();
-        Assert.True(lid.isClosed);
-        Assert.Equal(0, Quaternion.Angle(Quaternion.identity, lid.transform.localRotation), 2);
-    }
-
 }

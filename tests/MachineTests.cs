@@ -219,7 +219,7 @@ public class MachineTests : MachineScene
     }
 
     [Fact]
-    public void HairDryerSpeedsSetTheMotorAndItsClip()
+    public void HairDryerSpeedsSetTheMotorItsClipAndItsSpinBackTo400()
     {
         HairDryer dryer = Add<HairDryer>("dryer");
         Motor fan = dryer.motor = Add<Motor>("fan");
@@ -237,7 +237,11 @@ public class MachineTests : MachineScene
         Assert.Equal(800, fan.speed);
         Assert.Equal("high", sound.clip.name);
         Assert.True(sound.isPlaying);
+        Host.RunFor(0.2f);
+        Assert.Equal(800, fan.GetVelocity());
         dryer.SendMessage("OnSpeed2", false);
+        Host.Run(1);
+        Assert.Equal(400, fan.GetVelocity());
         Assert.Equal(400, fan.speed);
         Assert.Equal("low", sound.clip.name);
         Assert.True(fan.on);
@@ -245,24 +249,6 @@ public class MachineTests : MachineScene
         Assert.False(fan.on);
     }
 
-
-    [Fact]
-    public void HairDryerBackFromSpeed2SlowsTheFanTo400()
-    {
-        HairDryer dryer = Add<HairDryer>("dryer");
-        Motor fan = dryer.motor = Add<Motor>("fan");
-        fan.motorSoundClip = dryer.speed1Clip = Clip("low");
-        dryer.speed2Clip = Clip("high");
-        Host.Run(1);
-
-        dryer.SendMessage("OnSpeed1", true);
-        dryer.SendMessage("OnSpeed2", true);
-        Host.RunFor(0.5f);
-        Assert.Equal(800, fan.GetVelocity());
-        dryer.SendMessage("OnSpeed2", false);
-        Host.Run(1);
-        Assert.Equal(400, fan.GetVelocity());
-    }
 
     [Fact]
     public void ClockShowsTheCurrentTimeInItsFormat()

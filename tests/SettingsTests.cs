@@ -89,6 +89,7 @@ public class SettingsTests : Scene
     {
         QualitySettings.SetQualityLevel(1);
         GameObject lamp = Make("lamp"), fog = Make("fog"), rig = Make("rig");
+        Light bulb = Make("bulb").AddComponent<Light>();
         Probe top = rig.AddComponent<Probe>(), inner = Make("inner", rig.transform).AddComponent<Probe>();
         GameObject[] on = { rig };
         Make("quality").AddComponent<DynamicQuality>().qualityList = new[] {
@@ -96,6 +97,7 @@ public class SettingsTests : Scene
             new QualityItem { qualityName = "Fantastic", qualityAction = "Disable", targets = new[] { fog } },
             new QualityItem { qualityName = "LinuxPlayer", qualityAction = "Disable", targets = on, component = "Probe", recursive = true },
             new QualityItem { qualityName = "*", qualityAction = "SetProperty", targets = on, component = "Probe", variableName = "Level", variableValue = "3" },
+            new QualityItem { qualityName = "*", qualityAction = "SetProperty", targets = new[] { bulb.gameObject }, component = "Light", variableName = "intensity", variableValue = "0.5" },
             new QualityItem { qualityName = "*", qualityAction = "SetField", targets = on, component = "Probe", variableName = "label", variableValue = "high", recursive = true },
             new QualityItem { qualityName = "*", qualityAction = "CallMethod", targets = on, component = "Probe", variableName = "Ping" },
         };
@@ -104,6 +106,7 @@ public class SettingsTests : Scene
 
         Assert.Equal((false, true, false, false), (lamp.activeSelf, fog.activeSelf, top.enabled, inner.enabled));
         Assert.Equal((3, 0, "high", "high", 1, 0), (top.Level, inner.Level, top.label, inner.label, top.pings, inner.pings));
+        Assert.Equal(0.5f, bulb.intensity);
     }
 
     [Fact]
