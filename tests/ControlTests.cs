@@ -125,7 +125,6 @@ public class ControlTests : Scene
         Assert.Equal(new[] { "move 0.6", "touch True", "move 0.1", "touch False" }, ear.heard);
     }
 
-
     [Fact]
     public void ButtonSlideSwitchTurnsOffAndLocksWhenItsOwnPartOrItsHousingComesOff()
     {
@@ -292,7 +291,6 @@ public class ControlTests : Scene
         Assert.Equal(153.9f, m.transform.localEulerAngles.y, 1);
         Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
     }
-
 
     [Fact]
     public void MomentumSoundStartsAtFullPitchWhateverTheSpeedMultiplier()
@@ -556,7 +554,6 @@ public class ControlTests : Scene
         disc.DoDrag(new Vector3(0, 0.2f, 0));
         Near(new Vector3(0, 0.2f, -1), disc.transform.position);
     }
-
 
     [Fact]
     public void ObjectMoverPinsAPartInItsOwnAxesWhenPlacedTurned()

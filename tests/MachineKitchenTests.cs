@@ -99,7 +99,6 @@ public class MachineKitchenTests : MachineScene
         Assert.False(Sound("Blender sound").isPlaying);
     }
 
-
     [Fact]
     public void TheBlenderStopsWhenItsDrivePartComesOff()
     {

@@ -249,7 +249,6 @@ public class MachineTests : MachineScene
         Assert.False(fan.on);
     }
 
-
     [Fact]
     public void ClockShowsTheCurrentTimeInItsFormat()
     {

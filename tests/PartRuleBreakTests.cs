@@ -109,7 +109,6 @@ public class PartRuleBreakTests : PartRuleScene
         Assert.Equal(new[] { new Vector3(0, -3, 0), new Vector3(5, 0, 0) }, filter.mesh.vertices);
     }
 
-
     [Fact]
     public void MeshCollisionDeformDentsATurnedMeshInItsOwnAxes()
     {

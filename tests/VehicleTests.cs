@@ -565,7 +565,6 @@ public class VehicleTests : Scene
         Assert.False(engine.isPlaying);
     }
 
-
     [Fact]
     public void TheSubmarinesRudderTurnsWithinItsLimitsAndTurnsItRight()
     {
