@@ -127,11 +127,15 @@ public class AutomaticDoor : MonoBehaviour {
 	}
 	
 	public void OnOpen() {
-		StateTransition(1);
+		if(state == 2)
+			OnStayOpen();
+		else
+			StateTransition(1);
 	}
 	
 	public void OnClose() {
-		StateTransition(3);
+		if(state != 0)
+			StateTransition(3);
 	}
 	
 	public void OnStayOpen() {

@@ -311,7 +311,7 @@ public class ClawMachine : MonoBehaviour
 			}
 			
 			//sends linked limit to anything that has a joint
-			ConfigurableJoint[] joints = stringRope.GetComponentsInChildren<ConfigurableJoint>();
+			ConfigurableJoint[] joints = stringRope ? stringRope.GetComponentsInChildren<ConfigurableJoint>() : new ConfigurableJoint[0];
 			foreach (ConfigurableJoint joint in joints )
 			{
 				if(joint)

@@ -338,6 +338,11 @@ public class Elevator : MonoBehaviour
                 case ElevatorState.LandingUp:
                 case ElevatorState.LandingDown:
                     elevatorDoor.ResetDoorButtons();
+                    if (floorRequestIndex == -1)
+                    {
+                        // the call was taken back in the landing zone: land on the floor the car is at
+                        floorRequestIndex = Mathf.RoundToInt(elevatorRelativePos);
+                    }
                     if (IsLanded(floorRequestIndex))
                     {
                         if (downButtons[floorRequestIndex] && downButtons[floorRequestIndex].isOn)

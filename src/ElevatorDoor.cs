@@ -52,7 +52,7 @@ public class ElevatorDoor : MonoBehaviour
     void Start()
     {
         doorCloseRotation = mainGear.transform.localRotation;
-        doorOpenRotation = Quaternion.AngleAxis(openAngle, gearRotationAxis);
+        doorOpenRotation = doorCloseRotation * Quaternion.AngleAxis(openAngle, gearRotationAxis);
 
         pushRod1NutClosePos = pushRod1Nut.transform.position - mainGear.transform.position;
         pushRod2NutClosePos = pushRod2Nut.transform.position - mainGear.transform.position;

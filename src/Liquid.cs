@@ -122,10 +122,11 @@ public class Liquid : MonoBehaviour
 			return;
 		
 		// hide liquid due to too low
-		if (volume < minVolume)
+		if (volume < minVolume && fillRate + scaleRate <= 0)
 		{
-			// Below minVolume the liquid is hidden and FillCup returns without adding, so volume
-			// stays where it is.
+			// Below minVolume a cup that does not fill hides the liquid and FillCup returns
+			// without adding, so volume stays where it is. A filling cup fills on, so it refills
+			// after a spill.
 			foreach (WaterTile tile in liquid.GetComponentsInChildren<WaterTile>())
 			{
 				tile.gameObject.GetComponent<Renderer>().enabled = false;
@@ -156,9 +157,9 @@ public class Liquid : MonoBehaviour
 			volume += scaleRate;
 		}
 		
-		// Listeners get Disassembled only when volume falls under minVolume during this step.
-		// Since volume started at or above the minimum, this needs a negative net rate.
-		if (volume < minVolume)
+		// Listeners get Disassembled only when volume falls under minVolume during this step,
+		// which needs a negative net rate.
+		if (volume < minVolume && fillRate + scaleRate < 0)
 		{
 			foreach (GameObject listener in liquidListeners)
 			{

@@ -80,7 +80,9 @@ public class SteamShot : MonoBehaviour
 								isOn = false;
 								shootWater = false;
 								canOn = false;
-								pumpAudioSrc.Pause ();
+								if (pumpAudioSrc) {
+										pumpAudioSrc.Pause ();
+								}
 								GetComponent<Renderer> ().materials [0].mainTexture = offButtons;
 								break;
 						}
@@ -129,10 +131,10 @@ public class SteamShot : MonoBehaviour
 						}
 				}
 
-				if (isOn && shootWater && !pumpAudioSrc.isPlaying) {
+				if (isOn && shootWater && pumpAudioSrc && !pumpAudioSrc.isPlaying) {
 						pumpAudioSrc.Play ();
 				} else if (!isOn || !shootWater) {
-						if (pumpAudioSrc.isPlaying) {
+						if (pumpAudioSrc && pumpAudioSrc.isPlaying) {
 								pumpAudioSrc.Pause ();
 						}
 				}

@@ -221,6 +221,15 @@ public class MachineKitchenTests : MachineScene
         steam.SendMessage("OnLinkedRotation", 0f);
         Assert.False(jet.isPlaying);
         Assert.False(Sound("Pump sound").isPlaying);
+
+        SteamShot quiet = Add<SteamShot>("button without pump sound");
+        Paint(quiet.gameObject);
+        quiet.otherButtons = new GameObject[0];
+        quiet.portafilterTargets = steam.portafilterTargets;
+        Host.Run(1);
+        quiet.SendMessage("OnTouch");
+        quiet.SendMessage("OnLinkedRotation", 20f);
+        Assert.True(jet.isPlaying);
     }
 
     [Fact]
@@ -279,6 +288,10 @@ public class MachineKitchenTests : MachineScene
         Assert.True(water.transform.localPosition == Vector3.zero);
         Assert.True(Object.FindObjectsOfType<ParticleSystem>().Single().isPlaying);
         Assert.True(Sound("Splash sound").isPlaying);
+        glass.transform.rotation = Quaternion.identity;
+        Host.Run(5);
+        Assert.Equal(0.05f, glass.volume, 3);
+        Assert.True(water.enabled);
     }
 
     [Fact]

@@ -282,10 +282,13 @@ public class MachineTests : MachineScene
         Assert.Equal(-0.5f, left.localPosition.x, 2);
         Host.RunFor(2);
         door.SendMessage("OnTriggerStay", visitor);
+        door.SendMessage("OnTriggerEnter", visitor);
         Host.RunFor(1.5f);
         Assert.Equal(1, right.localPosition.x, 2);
         Assert.Equal(new[] { "open" }, light.heard);
         Host.RunFor(2);
+        door.SendMessage("OnClose");
+        Host.Run(2);
         Assert.Equal(0, right.localPosition.x, 2);
         Assert.Equal(0, left.localPosition.x, 2);
         Assert.Equal(new[] { "open", "close" }, light.heard);
@@ -344,6 +347,7 @@ public class MachineTests : MachineScene
     {
         Elevator lift = Lift();
         ButtonSwitch call = lift.upButtons[2] = Add<ButtonSwitch>("call 3");
+        ButtonSwitch ground = lift.liftButtons[0] = Add<ButtonSwitch>("car 1");
         Host.Run(1);
         Assert.Equal("1", lift.floorDisplays[0].text);
 
@@ -361,19 +365,29 @@ public class MachineTests : MachineScene
         Assert.False(call.isOn);
         Assert.False(lift.GetComponent<AudioSource>().isPlaying);
         Assert.NotEqual(ElevatorDoorState.Closed, lift.elevatorDoor.doorState);
+
+        // taken back while landing, the call still lands the car on its floor
+        ground.OnTouch();
+        for (int i = 0; i < 2000 && lift.elevatorState != ElevatorState.LandingDown; i++)
+            Host.Run(1);
+        ground.OnTouch();
+        Host.RunFor(5);
+        Assert.Equal(ElevatorState.Stopped, lift.elevatorState);
+        Assert.Equal(0, lift.elevator.transform.position.y, 2);
     }
 
     [Fact]
     public void ElevatorDoorClosesAfterItsTimeoutAndReopensWhenHitWhileClosing()
     {
         ElevatorDoor door = Door();
+        Quaternion tilt = door.mainGear.transform.localRotation = Quaternion.Euler(-90, 0, 0);
         door.doorTimeout = 1;
         Host.Run(1);
 
         door.OpenDoor();
         Host.RunFor(2.1f);
         Assert.Equal(ElevatorDoorState.Open, door.doorState);
-        Assert.Equal(125, Quaternion.Angle(Quaternion.identity, door.mainGear.transform.localRotation), 1);
+        Assert.Equal(125, Quaternion.Angle(tilt, door.mainGear.transform.localRotation), 1);
         Host.RunFor(1.5f);
         Assert.Equal(ElevatorDoorState.Closing, door.doorState);
         door.SendMessage("OnCollisionEnter", new Collision());
@@ -446,5 +460,8 @@ public class MachineTests : MachineScene
         grab.SendMessage("OnTriggerEnter", prize.gameObject.AddComponent<BoxCollider>());
         claw.SendMessage("OnLinkedTouch", true);
         Assert.Equal(prize, claw.clawBody.GetComponent<FixedJoint>().connectedBody);
+        claw.stringRope = null;
+        Host.RunFor(1);
+        Assert.True(claw.clawTriangle.transform.localPosition.y < 0);
     }
 }
