@@ -13,6 +13,7 @@ public class Apple : MonoBehaviour {
 			if(targetCollider.GetComponent<Collider>().bounds.Intersects(GetComponent<Collider>().bounds)) {
 				print("apple collide");
 				StartCoroutine(AppleBlend());
+				enabled = false;
 			}
 		}
 	}

@@ -52,7 +52,7 @@ public class DVDPlayer : MonoBehaviour
 				break;
 			case "CLOSE": //DVD tray, door, and display sequence for closing the tray.
 				dvdDisplay.text = "C L O S E";
-				if (Time.time - buttonTime < 1.0f)
+				if (Time.time - buttonTime < dvdTrayTimeOffset)
 				{
 					dvdDoor.SendMessage("OnLinkedMovement", 1 - (Time.time - buttonTime + 1 - dvdTrayTimeOffset), SendMessageOptions.DontRequireReceiver);
 					dvdTray.SendMessage("OnLinkedMovement", 1 - (Time.time - buttonTime + 1 - dvdTrayTimeOffset), SendMessageOptions.DontRequireReceiver);

@@ -149,8 +149,8 @@ public class Tap : MonoBehaviour {
             }
         }
 
-        //if stopper is on, skip this and just make all the water go through pipeTarget1
-        if (!stopperOn) {
+        //if stopper is on, or there is no drain target, skip this and just make all the water go through pipeTarget1
+        if (!stopperOn && pipeTargets.Length > 1) {
             //next turn on pipeTarget0 to run when water is off, but not if drain is disassembled
             //finds the first target that is not disassembled but the next one is
             for (int i = 1; i < pipeTargets.Length; i++) {

@@ -47,7 +47,7 @@ public class Toaster : MonoBehaviour {
             // The fraction rises from 0 at popTime to 1 after transitionTime. Because the current
             // position is fed back in each frame, the slide eases in; with transitionTime 0.5 the
             // switch is home 0.5 s after the pop.
-            slideSwitch.transform.localPosition = Vector3.Slerp(slideSwitch.transform.localPosition, offPosition, (Time.time - popTime) / transitionTime);
+            slideSwitch.transform.localPosition = Vector3.Lerp(slideSwitch.transform.localPosition, offPosition, (Time.time - popTime) / transitionTime);
             slideSpring.SendMessage("OnLinkedMovement", (slideSwitch.transform.localPosition - offPosition).magnitude, SendMessageOptions.DontRequireReceiver);
             slideSwitch.ResetProgressTransform();
         }
