@@ -7,6 +7,7 @@
  * affected too. Items run in list order, so a later matching item can undo an earlier one.
  */
 using System;
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 
@@ -79,10 +80,11 @@ public class DynamicQuality : MonoBehaviour {
                         var component = target.GetComponent(item.component);
                         Component[] targetArray;
                         // The type comes from the found component, or is resolved by name through
-                        // Type.GetType when the target itself lacks it, and every component of
-                        // that type on the target and its children is collected.
+                        // Type.GetType when the target itself lacks it, as a game type or else an
+                        // engine type, and every component of that type on the target and its
+                        // children is collected.
                         if (item.recursive)
-                            targetArray = target.GetComponentsInChildren(component == null ? Type.GetType(item.component) : component.GetType());
+                            targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
                         else
                             targetArray = new Component[] { component };
 
@@ -110,7 +112,7 @@ public class DynamicQuality : MonoBehaviour {
 
                         Component[] targetArray;
                         if (item.recursive)
-                            targetArray = target.GetComponentsInChildren(component == null ? Type.GetType(item.component) : component.GetType());
+                            targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
                         else
                             targetArray = new Component[] { component };
 
@@ -132,22 +134,26 @@ public class DynamicQuality : MonoBehaviour {
                     var component = target.GetComponent(item.component);
                     Component[] targetArray;
                     if (item.recursive)
-                        targetArray = target.GetComponentsInChildren(component == null ? Type.GetType(item.component) : component.GetType());
+                        targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
                     else
                         targetArray = new Component[] { component };
 
                     foreach (var targetComponent in targetArray) {
+                        // A target without the component is passed over.
+                        if (targetComponent == null) continue;
                         // The property is looked up by name on the component's runtime type, so
                         // only public members are found.
                         PropertyInfo p = targetComponent.GetType().GetProperty(item.variableName);
-                        // The text is parsed for bool, float and int properties; properties of any
-                        // other type receive the raw string.
+                        // The text is parsed for bool, float, int and enum properties; properties of
+                        // any other type receive the raw string.
                         if (p.PropertyType == typeof(bool)) {
                             p.SetValue(targetComponent, bool.Parse(item.variableValue), null);
                         } else if (p.PropertyType == typeof(float)) {
-                            p.SetValue(targetComponent, float.Parse(item.variableValue), null);
+                            p.SetValue(targetComponent, float.Parse(item.variableValue, CultureInfo.InvariantCulture), null);
                         } else if (p.PropertyType == typeof(int)) {
                             p.SetValue(targetComponent, int.Parse(item.variableValue), null);
+                        } else if (p.PropertyType.IsEnum) {
+                            p.SetValue(targetComponent, Enum.Parse(p.PropertyType, item.variableValue), null);
                         } else {
                             p.SetValue(targetComponent, item.variableValue, null);
                         }
@@ -160,14 +166,15 @@ public class DynamicQuality : MonoBehaviour {
                     var component = target.GetComponent(item.component);
                     Component[] targetArray;
                     if (item.recursive)
-                        targetArray = target.GetComponentsInChildren(component == null ? Type.GetType(item.component) : component.GetType());
+                        targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
                     else
                         targetArray = new Component[] { component };
 
                     foreach (var targetComponent in targetArray)
                     {
+                        if (targetComponent == null) continue;
                         // The field is looked up by public name on the component's runtime type,
-                        // then given the parsed value for bool, float, int or string.
+                        // then given the parsed value for bool, float, int, string or enum.
                         FieldInfo f = targetComponent.GetType().GetField(item.variableName);
                         if (f.FieldType == typeof(bool))
                         {                                
@@ -175,7 +182,7 @@ public class DynamicQuality : MonoBehaviour {
                         }
                         else if (f.FieldType == typeof(float))
                         {
-                            f.SetValue(targetComponent, float.Parse(item.variableValue));
+                            f.SetValue(targetComponent, float.Parse(item.variableValue, CultureInfo.InvariantCulture));
                         }
                         else if (f.FieldType == typeof(int))
                         {
@@ -184,6 +191,10 @@ public class DynamicQuality : MonoBehaviour {
                         else if (f.FieldType == typeof(string))
                         {
                             f.SetValue(targetComponent, item.variableValue);
+                        }
+                        else if (f.FieldType.IsEnum)
+                        {
+                            f.SetValue(targetComponent, Enum.Parse(f.FieldType, item.variableValue));
                         }
                         else
                         {
@@ -200,12 +211,13 @@ public class DynamicQuality : MonoBehaviour {
                     var component = target.GetComponent(item.component);
                     Component[] targetArray;
                     if (item.recursive)
-                        targetArray = target.GetComponentsInChildren(component == null ? Type.GetType(item.component) : component.GetType());
+                        targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
                     else
                         targetArray = new Component[] { component };
 
                     foreach (var targetComponent in targetArray)
                     {
+                        if (targetComponent == null) continue;
                         MethodInfo mi = targetComponent.GetType().GetMethod(item.variableName);
                         // Only methods without parameters are invoked; a method that takes
                         // arguments is skipped.

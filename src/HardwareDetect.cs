@@ -56,11 +56,10 @@ public class HardwareDetect : MonoBehaviour {
 
     public static void SetGraphicsQuality (int quality) {
         int current = QualitySettings.GetQualityLevel();
-        // Returns early when already at that level, so frame rate and antialiasing are not
-        // reapplied.
-        if (current == quality)
-            return;
-        QualitySettings.SetQualityLevel(quality, true);
+        // Switches only when not already at that level; frame rate and antialiasing are applied
+        // either way.
+        if (current != quality)
+            QualitySettings.SetQualityLevel(quality, true);
         if (quality == SimpleIndex) {
             print("set quality simple");
             // Simple targets 30 frames per second without antialiasing; the other named levels use
