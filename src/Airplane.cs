@@ -125,6 +125,7 @@ public class Airplane : MonoBehaviour {
 			steer = steerMultiplier * tempSteer;
 			if(steer == 0) steer = 0.00001f;
 			
+			spoilerTime = 0;
 			spoilerAngle += 20 * deltatime;
 			if(spoilerAngle > 60) spoilerAngle = 60;
 			

@@ -50,7 +50,7 @@ public class Bomb : MonoBehaviour {
 			bombExplosionClone.transform.localScale = bombExplosions[i].explosion.transform.lossyScale;
 			if (bombExplosions[i].delay > 0.0f) {
 				GameObject delayObj = new GameObject ("Bomb Explosion delay");
-				delayObj.AddComponent<Bomb> ().StartCoroutine (StartExplosion (bombExplosionClone, bombExplosions[i].delay));
+				delayObj.AddComponent<Bomb> ().StartCoroutine (StartExplosion (bombExplosionClone, bombExplosions[i].delay, delayObj));
 			} else {
 				bombExplosionClone.SetActive (true);
 			}
@@ -80,7 +80,7 @@ public class Bomb : MonoBehaviour {
 		float startTime = Time.realtimeSinceStartup;
 
 		// to sync particle effect
-		ParticleSystem bombExplosionSystem = bombExplosionClone.GetComponent<ParticleSystem>();
+		ParticleSystem bombExplosionSystem = bombExplosionClone ? bombExplosionClone.GetComponent<ParticleSystem>() : null;
 		int synct = 0;
 
 		foreach (Collider col in explodingObjects) {
@@ -148,11 +148,12 @@ public class Bomb : MonoBehaviour {
 		return (Vector3.Distance (bombExplosion.transform.position, transform.position) + sceneGroundDist) * Vector3.up;
 	}
 
-	static IEnumerator StartExplosion(GameObject bombGo, float delay) {
+	static IEnumerator StartExplosion(GameObject bombGo, float delay, GameObject delayObj) {
 
 		if (delay > 0.0f) {
 			yield return new WaitForSeconds (delay);
 		}
 		bombGo.SetActive (true);
+		Destroy (delayObj);
 	}
 }

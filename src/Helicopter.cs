@@ -494,19 +494,22 @@ public class Helicopter : MonoBehaviour
                 fd1 = 0;
 
             // Landing: on the ground with neither arrow held, the rotors stop, inputs reset, and
-            // the rest rotation is turned by the current yaw.
+            // the rest rotation takes the current yaw.
             if (!isFlying && forwardTime == 0f && backTime == 0f && state == HelicopterState.Started)
             {
                 //stop propellers!
                 foreach (GameObject go in propellers)
                 {
-                    go.SendMessage("OnLinkedTouch", false, SendMessageOptions.DontRequireReceiver);
+                    if (go)
+                    {
+                        go.SendMessage("OnLinkedTouch", false, SendMessageOptions.DontRequireReceiver);
+                    }
                 }
                 state = HelicopterState.Stopped;
                 flyTime = 0;
                 acceleration = 0f;
                 tempSteer = 0;
-                originalRotation = originalRotation * Quaternion.AngleAxis(transform.rotation.eulerAngles.y, Vector3.up);
+                originalRotation = Quaternion.AngleAxis(transform.rotation.eulerAngles.y - originalRotation.eulerAngles.y, Vector3.up) * originalRotation;
             }
 
             if (GetComponent<Rigidbody>() != null)
@@ -559,14 +562,14 @@ public class Helicopter : MonoBehaviour
                         if (Mathf.Abs(flyTime) > 5f)
                         {
                             Vector3 vad = transform.TransformDirection(0.2f * Mathf.Sin(Mathf.Deg2Rad * flyTime) * forwardDirection);
-                            transform.Translate(Vector3.ProjectOnPlane(vad, Vector3.up), Space.Self);
+                            transform.Translate(Vector3.ProjectOnPlane(vad, Vector3.up), Space.World);
                         }
 
                         // Banking also slides the body sideways in proportion to the roll angle.
                         if (Mathf.Abs(dt) > 0.01f)
                         {
                             Vector3 dvat = transform.TransformDirection(-0.1f * dt * Time.deltaTime, 0, 0);
-                            transform.Translate(Vector3.ProjectOnPlane(dvat, Vector3.up), Space.Self);
+                            transform.Translate(Vector3.ProjectOnPlane(dvat, Vector3.up), Space.World);
                         }
                     }
 

@@ -98,8 +98,9 @@ public class Hoverboard : MonoBehaviour
 		if (deltatime > 0)
 		{
 			tempSteer = 1.0f;
-			// While right is held the right indicator goes dark. On release, steering resets only
-			// if left is not the key held, so releasing right while left is down keeps -1.
+			// While right is held the right indicator goes dark; it lights again on release.
+			// Steering resets only if left is not the key held, so releasing right while left is
+			// down keeps -1.
 			rightLight.OnLinkedTouch(false);
 		}
 		else
@@ -107,8 +108,8 @@ public class Hoverboard : MonoBehaviour
 			if (tempSteer != -1.0f)
 			{
 				tempSteer = 0.0f;
-				rightLight.OnLinkedTouch(true);
 			}
+			rightLight.OnLinkedTouch(true);
 		}
 	}
 	
@@ -127,8 +128,8 @@ public class Hoverboard : MonoBehaviour
 			if (tempSteer != 1.0f)
 			{
 				tempSteer = 0.0f;
-				leftLight.OnLinkedTouch(true);
-			}				
+			}
+			leftLight.OnLinkedTouch(true);
 		}
 	}
 	

@@ -336,13 +336,15 @@ public class Submarine : MonoBehaviour
 		if (descentArrow != 0.0f || ascentArrow != 0.0f) {
 			foreach (GameObject divePlane in divingPlanes)
 			{
-				divePlane.GetComponent<Collider>().enabled = false;
+				if (divePlane)
+					divePlane.GetComponent<Collider>().enabled = false;
 			}
 		}
 		else {
 			foreach (GameObject divePlane in divingPlanes)
 			{
-				divePlane.GetComponent<Collider>().enabled = true;
+				if (divePlane)
+					divePlane.GetComponent<Collider>().enabled = true;
 			}
 		}
 		

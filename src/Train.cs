@@ -49,8 +49,8 @@ public class Train : MonoBehaviour {
 
     public void OnRearThrottleRotation(float angle) {
         if (!canOn) { return; }
-        // Both levers write the same throttle value.
-        frontThrottle = angle;
+        // The rear lever turns in mirror image of the front one, so its angle is negated.
+        frontThrottle = -angle;
     }
 
     private void HandleThrottle(float deltathrottle) {

@@ -304,6 +304,11 @@ public class VehicleTests : Scene
         go.transform.rotation = Quaternion.Euler(0, 0, 90);
         Host.Run(1);
         Assert.Contains("Achievement unlocked: TURTLETRAIN", log);
+
+        // The rear lever turns in mirror image: pulled to -12 it sets the throttle to 12.
+        train.OnRearThrottleRotation(-12);
+        train.OnForwardArrow(0.2f);
+        Assert.Equal(13, front.rot, 4);
     }
 
     [Fact]
@@ -433,7 +438,7 @@ public class VehicleTests : Scene
         Helicopter heli = Add<Helicopter>(go);
         Motor rotor = Make("rotor").AddComponent<Motor>();
         Recorder stick = Rec("stick"), roll = Rec("roll"), pedals = Rec("pedals");
-        heli.propellers = new[] { rotor.gameObject };
+        heli.propellers = new[] { rotor.gameObject, null };
         heli.cyclicX = heli.collectives = new[] { stick.gameObject };
         heli.cyclicZ = new[] { roll.gameObject };
         heli.tailControls = new[] { pedals.gameObject };
@@ -442,13 +447,14 @@ public class VehicleTests : Scene
         heli.forwardDirection = Vector3.forward;
         heli.steerMultiplier = 1;
         heli.maxHeight = 2;
+        go.transform.rotation = Quaternion.Euler(0, 90, 0);
 
         Hold(heli, "OnForwardArrow", 1.5f);
         Assert.True(rotor.on);
         Assert.Equal(0, stick.rot);
-        // Climbs to maxHeight; the pitched forward drift dips it a little.
-        Assert.InRange(go.transform.position.y, 1.9f, 2);
-        Assert.True(go.transform.position.z > 0);
+        // Climbs to maxHeight and drifts along its heading.
+        Assert.Equal(2, go.transform.position.y, 4);
+        Assert.True(go.transform.position.x > 0);
         heli.OnRightArrow(0.2f);
         heli.OnRightPedal(0.2f);
         Assert.Equal(2, roll.rot);
@@ -458,14 +464,17 @@ public class VehicleTests : Scene
         Vector3 angles = go.transform.localEulerAngles;
         // Roll -1.5 x 5 x 0.2, yaw 3 x 0.2 per step.
         Assert.Equal(360 - 1.5f, angles.z, 2);
-        Assert.Equal(0.6f, angles.y, 2);
+        Assert.Equal(90.6f, angles.y, 2);
 
         heli.OnForwardArrow(0);
         heli.OnRightPedal(0);
-        Host.RunFor(1.5f);
+        Host.RunFor(2.5f);
         Assert.InRange(go.transform.position.y, 0, 0.2f);
-        Host.Run(5);
+        Host.RunFor(1.5f);
         Assert.False(rotor.on);
+        // Landed, it turns level at its own heading; the bank slid it to its right.
+        Assert.Equal(90.6f, go.transform.eulerAngles.y, 1);
+        Assert.True(go.transform.position.z < -0.1f);
 
         Disassemble skid = Part("skid", go.transform);
         skid.collisionThreshold = 1;
@@ -522,7 +531,7 @@ public class VehicleTests : Scene
         plane.gameObject.AddComponent<BoxCollider>();
         door.gameObject.AddComponent<BoxCollider>();
         tube.gameObject.AddComponent<Disassemble>();
-        sub.divingPlanes = new[] { plane.gameObject };
+        sub.divingPlanes = new[] { plane.gameObject, null };
         sub.torpedoDoors = new[] { door.gameObject };
         sub.torpedoTubes = new[] { tube.gameObject };
         sub.torpedoDoorSound = new AudioClip("door", 0.5f);
