@@ -129,7 +129,7 @@ public class Momentum : MonoBehaviour
 		
 		float curTime = Time.time;
 		
-		// The first sample only stores the angle and time, because a speed needs two samples.
+		// The first sample of a drag only stores the angle and time, because a speed needs two samples.
 		if(!isInit){		
 			prevAngle = angle;
 			prevTime = curTime;
@@ -153,6 +153,9 @@ public class Momentum : MonoBehaviour
 			return;
 		
 		isDragging = true;
+		// A new drag measures its speed from its own samples, not from the last drag's.
+		isInit = false;
+		velocity = 0f;
 	}
 	
 	public void OnDragStop(){

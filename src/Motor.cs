@@ -92,7 +92,7 @@ public class Motor : MonoBehaviour
     public void ChangePlayingClip(AudioClip newClip)
     {
         // Change the sound clip that is playing
-        if (canOn && on)
+        if (canOn && on && motorAudioSrc)
         {
             if (motorAudioSrc.isPlaying)
                 motorAudioSrc.Stop();    // Stop the previous sound
@@ -160,6 +160,7 @@ public class Motor : MonoBehaviour
         if (on)
         {
             on = false;
+            SetColliders(true);
 
             if (motorAudioSrc)
             {

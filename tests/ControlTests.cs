@@ -342,6 +342,17 @@ public class ControlTests : Scene
         Host.RunFor(0.3f);
         Assert.Equal(200 - 15 * 0.4f, m.GetVelocity(), 2);
         Assert.DoesNotContain(Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying);
+        Assert.True(blade.enabled);
+    }
+
+    [Fact]
+    public void MotorWithoutAHumTakesAClipChangeWhileOn()
+    {
+        Motor m = Add<Motor>("fan");
+        Host.Run(1);
+        m.SendMessage("OnLinkedTouch", true);
+        m.ChangePlayingClip(new AudioClip("blow", 1));
+        Assert.Empty(Object.FindObjectsOfType<AudioSource>());
     }
 
     [Fact]

@@ -78,6 +78,18 @@ public class PartRuleTests : PartRuleScene
     }
 
     [Fact]
+    public void ReconstrainAppliesItsOnMovePresetOnceThePartTurnsToItsAngle()
+    {
+        Disassemble knob = Held("knob", Vector3.zero, 0, 90);
+        knob.gameObject.AddComponent<Reconstrain>().constraints = new[] { new Constraint { constrainCondition = ConstraintCondition.OnMove, constrainDirection = Vector3.up } };
+        Host.Run(1);
+
+        Drag(knob, At(0), At(100));
+        Host.Run(1);
+        Assert.Equal(Vector3.up, knob.constrainDirection);
+    }
+
+    [Fact]
     public void ReparenterHandsItsLooseChildrenUpAndComesOffAfterItsCount()
     {
         Transform frame = Make("frame").transform;
@@ -335,6 +347,10 @@ public class PartRuleTests : PartRuleScene
         Assert.Equal(1, Playing("click"));
         Assert.Equal(2, h.count);
         a.StopDrag();
+        Assert.Equal(1, h.count);
+        Drag(a, Vector3.zero, Vector3.up * 0.05f);
+        Assert.Equal(1, h.count);
+        Drag(b, Vector3.zero, Vector3.up * 0.2f, Vector3.up * 0.1f);
         Assert.Equal(1, h.count);
         Assert.False(hose.StartDrag(Vector3.zero));
         Drag(b, Vector3.zero, Vector3.up * 0.2f);
