@@ -65,6 +65,11 @@ public class DynamicQuality : MonoBehaviour {
         }
     }
 
+    // A type named by its short name, as a game type or else an engine type.
+    static Type ComponentType(string name) {
+        return Type.GetType(name) ?? Type.GetType("UnityEngine." + name + ", UnityEngine");
+    }
+
     void PerformQualityAction(QualityItem item) {
         // Items without a targets array are skipped entirely.
         if (item.targets == null) return;
@@ -79,12 +84,11 @@ public class DynamicQuality : MonoBehaviour {
                         // Lookup by type name; gives null when the target has no such component.
                         var component = target.GetComponent(item.component);
                         Component[] targetArray;
-                        // The type comes from the found component, or is resolved by name through
-                        // Type.GetType when the target itself lacks it, as a game type or else an
-                        // engine type, and every component of that type on the target and its
-                        // children is collected.
+                        // The type comes from the found component, or is resolved by name when
+                        // the target itself lacks it, and every component of that type on the
+                        // target and its children is collected.
                         if (item.recursive)
-                            targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
+                            targetArray = target.GetComponentsInChildren(component == null ? ComponentType(item.component) : component.GetType());
                         else
                             targetArray = new Component[] { component };
 
@@ -112,7 +116,7 @@ public class DynamicQuality : MonoBehaviour {
 
                         Component[] targetArray;
                         if (item.recursive)
-                            targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
+                            targetArray = target.GetComponentsInChildren(component == null ? ComponentType(item.component) : component.GetType());
                         else
                             targetArray = new Component[] { component };
 
@@ -134,7 +138,7 @@ public class DynamicQuality : MonoBehaviour {
                     var component = target.GetComponent(item.component);
                     Component[] targetArray;
                     if (item.recursive)
-                        targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
+                        targetArray = target.GetComponentsInChildren(component == null ? ComponentType(item.component) : component.GetType());
                     else
                         targetArray = new Component[] { component };
 
@@ -166,7 +170,7 @@ public class DynamicQuality : MonoBehaviour {
                     var component = target.GetComponent(item.component);
                     Component[] targetArray;
                     if (item.recursive)
-                        targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
+                        targetArray = target.GetComponentsInChildren(component == null ? ComponentType(item.component) : component.GetType());
                     else
                         targetArray = new Component[] { component };
 
@@ -211,7 +215,7 @@ public class DynamicQuality : MonoBehaviour {
                     var component = target.GetComponent(item.component);
                     Component[] targetArray;
                     if (item.recursive)
-                        targetArray = target.GetComponentsInChildren(component == null ? (Type.GetType(item.component) ?? Type.GetType("UnityEngine." + item.component + ", UnityEngine")) : component.GetType());
+                        targetArray = target.GetComponentsInChildren(component == null ? ComponentType(item.component) : component.GetType());
                     else
                         targetArray = new Component[] { component };
 
