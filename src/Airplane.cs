@@ -129,8 +129,8 @@ public class Airplane : MonoBehaviour {
 			spoilerAngle += 20 * deltatime;
 			if(spoilerAngle > 60) spoilerAngle = 60;
 			
-			foreach(GameObject spol in spoilers) {
-				spol.SendMessage("OnLinkedRotation",spoilerAngle,SendMessageOptions.DontRequireReceiver);
+			foreach(GameObject spoiler in spoilers) {
+				spoiler.SendMessage("OnLinkedRotation",spoilerAngle,SendMessageOptions.DontRequireReceiver);
 			}
 		}
 		else {
@@ -146,8 +146,8 @@ public class Airplane : MonoBehaviour {
 					spoilerAngle = 0;
 					spoilerTime = 0;
 				}
-				foreach(GameObject spol in spoilers) {
-					spol.SendMessage("OnLinkedRotation",spoilerAngle,SendMessageOptions.DontRequireReceiver);
+				foreach(GameObject spoiler in spoilers) {
+					spoiler.SendMessage("OnLinkedRotation",spoilerAngle,SendMessageOptions.DontRequireReceiver);
 				}
 			}
 		}

@@ -4,7 +4,7 @@ public class AutoDestructParticleSystem : MonoBehaviour {
 
 	void LateUpdate () 
 	{
-		// Check if the srptem still exists and still has a time that's greater than 0 (that means it's not just a template with no effect running)
+		// Check if the system still exists and still has a time that's greater than 0 (that means it's not just a template with no effect running)
 		var sys = GetComponent<ParticleSystem>();
 		if(sys != null && sys.time > 0 && !sys.IsAlive())
 		{

@@ -23,15 +23,15 @@ public class AutomaticDoor : MonoBehaviour {
 	private float closingTime = 0;
 	private float animationDuration = 0;
 	
-	private Vector3 initialXR = Vector3.zero;
-	private Vector3 initialXL = Vector3.zero;
+	private Vector3 initialPosR = Vector3.zero;
+	private Vector3 initialPosL = Vector3.zero;
 	
 	// Use this for initialization
 	void Start () {
 		if(doorR)
-			initialXR = doorR.transform.localPosition;
+			initialPosR = doorR.transform.localPosition;
 		if(doorL)
-			initialXL = doorL.transform.localPosition;
+			initialPosL = doorL.transform.localPosition;
 		
 		animationDuration = Mathf.Max(((doorAnimationX.length>0)?doorAnimationX.keys[doorAnimationX.length-1].time:0),
 									  ((doorAnimationY.length>0)?doorAnimationY.keys[doorAnimationY.length-1].time:0),
@@ -43,12 +43,12 @@ public class AutomaticDoor : MonoBehaviour {
 		switch(state) {
 		case 1:
 			if(doorR && !doorR.GetComponent<Disassemble>().GetDisassembled())
-				doorR.transform.localPosition = initialXR + new Vector3(doorAnimationX.Evaluate(Time.time-openingTime),
+				doorR.transform.localPosition = initialPosR + new Vector3(doorAnimationX.Evaluate(Time.time-openingTime),
 															doorAnimationY.Evaluate(Time.time-openingTime),
 															doorAnimationZ.Evaluate(Time.time-openingTime));
 			
 			if(doorL && !doorL.GetComponent<Disassemble>().GetDisassembled())
-				doorL.transform.localPosition = initialXL - new Vector3(doorAnimationX.Evaluate(Time.time-openingTime),
+				doorL.transform.localPosition = initialPosL - new Vector3(doorAnimationX.Evaluate(Time.time-openingTime),
 															doorAnimationY.Evaluate(Time.time-openingTime),
 															doorAnimationZ.Evaluate(Time.time-openingTime));
 			if(Time.time - openingTime > animationDuration) {
@@ -62,12 +62,12 @@ public class AutomaticDoor : MonoBehaviour {
 			break;
 		case 3:
 			if(doorR && !doorR.GetComponent<Disassemble>().GetDisassembled())
-				doorR.transform.localPosition = initialXR + new Vector3(doorAnimationX.Evaluate(animationDuration-(Time.time-closingTime)),
+				doorR.transform.localPosition = initialPosR + new Vector3(doorAnimationX.Evaluate(animationDuration-(Time.time-closingTime)),
 															doorAnimationY.Evaluate(animationDuration-(Time.time-closingTime)),
 															doorAnimationZ.Evaluate(animationDuration-(Time.time-closingTime)));
 			
 			if(doorL && !doorL.GetComponent<Disassemble>().GetDisassembled())
-				doorL.transform.localPosition = initialXL - new Vector3(doorAnimationX.Evaluate(animationDuration-(Time.time-closingTime)),
+				doorL.transform.localPosition = initialPosL - new Vector3(doorAnimationX.Evaluate(animationDuration-(Time.time-closingTime)),
 															doorAnimationY.Evaluate(animationDuration-(Time.time-closingTime)),
 															doorAnimationZ.Evaluate(animationDuration-(Time.time-closingTime)));
 			if(Time.time - closingTime > animationDuration) {

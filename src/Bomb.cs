@@ -46,7 +46,7 @@ public class Bomb : MonoBehaviour {
 			
 		GameObject bombExplosionClone = null;
 		for (int i  = 0; i < bombExplosions.Length; i++) {
-			bombExplosionClone = Instantiate (bombExplosions[i].explosion, transform.position + GetGroundOffset(bombExplosions[i].explosion), bombExplosions[i].explosion.transform.localRotation) as GameObject;  
+			bombExplosionClone = Instantiate (bombExplosions[i].explosion, transform.position + GetGroundOffset(bombExplosions[i].explosion), bombExplosions[i].explosion.transform.localRotation);  
 			bombExplosionClone.transform.localScale = bombExplosions[i].explosion.transform.lossyScale;
 			if (bombExplosions[i].delay > 0.0f) {
 				GameObject delayObj = new GameObject ("Bomb Explosion delay");
@@ -81,18 +81,18 @@ public class Bomb : MonoBehaviour {
 
 		// to sync particle effect
 		ParticleSystem bombExplosionSystem = bombExplosionClone ? bombExplosionClone.GetComponent<ParticleSystem>() : null;
-		int synct = 0;
+		int syncStep = 0;
 
 		foreach (Collider col in explodingObjects) {
 			if (!col) {
 				if (syncExplosion) {
 					// to sync particle effect
-					bombExplosionSystem.Simulate(bombExplosionSystem.main.duration * synct / explodingObjects.Length);
-					synct++;
+					bombExplosionSystem.Simulate(bombExplosionSystem.main.duration * syncStep / explodingObjects.Length);
+					syncStep++;
 				}
 				continue;
 			}
-			Transform hitTargetTransform = FindHitTargetTransform(col.GetComponent<Collider>().transform);
+			Transform hitTargetTransform = FindHitTargetTransform(col.transform);
 			if (hitTargetTransform) {
 				hitTargetTransform.gameObject.SendMessage("OnPreExplode", explodingObjects, SendMessageOptions.DontRequireReceiver);
 				hitTargetTransform.gameObject.SendMessage("OnExplode", this, SendMessageOptions.DontRequireReceiver);
@@ -100,8 +100,8 @@ public class Bomb : MonoBehaviour {
 
 			if (syncExplosion) {
 				// explosion particle effect sync
-				bombExplosionSystem.Simulate(bombExplosionSystem.main.duration * synct / explodingObjects.Length);
-				synct++;
+				bombExplosionSystem.Simulate(bombExplosionSystem.main.duration * syncStep / explodingObjects.Length);
+				syncStep++;
 			}
 		}
 		float endTime = Time.realtimeSinceStartup;
@@ -116,7 +116,7 @@ public class Bomb : MonoBehaviour {
 
 	// public static func so that bomb created from script doesn't need to access explodingObjects.
 	public static Transform FindHitTargetTransform(Transform colliderTrans) { 
-		Disassemble targetDisassemble = colliderTrans.GetComponent<Disassemble> () as Disassemble;
+		Disassemble targetDisassemble = colliderTrans.GetComponent<Disassemble> ();
 		Transform hitTargetTransform = colliderTrans;
 		if (!targetDisassemble)
 			hitTargetTransform = colliderTrans.parent;

@@ -38,7 +38,7 @@ public class CoffeeCup : MonoBehaviour
 		
 		if(volume > 0f && Vector3.Dot(transform.TransformDirection(cupUpAxis), Vector3.down) > 0)
 		{
-			ParticleSystem effect = (ParticleSystem) Instantiate(coffeeSplash, coffeeSplash.transform.position, coffeeSplash.transform.rotation);
+			ParticleSystem effect = Instantiate(coffeeSplash, coffeeSplash.transform.position, coffeeSplash.transform.rotation);
 			effect.Play();
 			effect.transform.parent = transform;
 			
@@ -85,16 +85,16 @@ public class CoffeeCup : MonoBehaviour
 			coffee.GetComponent<Renderer>().enabled = true;
 		}
 		
-		float addudup = 0f;
+		float fillStep = 0f;
 		if(singleShotButton.isOn)
 		{
-			addudup = 0.0005f;
+			fillStep = 0.0005f;
 		}
 		else if(doubleShotButton.isOn)
 		{
-			addudup = 0.00025f;
+			fillStep = 0.00025f;
 		}
-		coffee.transform.Translate(0f,0f, addudup);
-		volume += addudup;
+		coffee.transform.Translate(0f,0f, fillStep);
+		volume += fillStep;
 	}
 }

@@ -90,12 +90,12 @@ public class CollisionSound : MonoBehaviour {
 		// at full volume.
 		if(!isColliding && collisionSound && hitmag > 1f && this.enabled) {
 
-			float myVolume= CalculateMass(gameObject);
-			float theirVolume = CalculateMass(colliderGameObject);
+			float myMass= CalculateMass(gameObject);
+			float theirMass = CalculateMass(colliderGameObject);
 
 			// Drops hits from much lighter objects. With the default threshold 0.1 and this
 			// object's mass at 20, anything under 2 makes no sound.
-			if(theirVolume < colliderSizeThreshold * myVolume) {
+			if(theirMass < colliderSizeThreshold * myMass) {
 				yield break;
 			}
 
@@ -115,18 +115,18 @@ public class CollisionSound : MonoBehaviour {
                 }
             }
 
-            Glass[] glss = GetComponents<Glass>();
+            Glass[] glasses = GetComponents<Glass>();
             // When this clip is already playing maxPerSound times, no sound plays but the glass is
             // still destroyed.
             if (soundCount >= maxPerSound) {
-                foreach (Glass gl in glss) {
+                foreach (Glass gl in glasses) {
                     if (gl) gl.DestroyGlass();
                 }
                 isColliding = false;
                 yield break;
             }
             else {
-                foreach (Glass gl in glss) {
+                foreach (Glass gl in glasses) {
                     if (gl) gl.HideGlass();
                 }
             }
@@ -162,12 +162,12 @@ public class CollisionSound : MonoBehaviour {
                 collInfo.source = null;
             }
 
-            foreach (Glass gl in glss) {
+            foreach (Glass gl in glasses) {
                 if (gl) gl.DestroyGlass();
             }
 
-            if(glss.Length > 0) {
-            	Glass glass = glss[0];
+            if(glasses.Length > 0) {
+            	Glass glass = glasses[0];
             	// Only the first Glass decides whether the clip moves on, and it does so after
             	// DestroyGlass has run on all of them.
             	if(glass.broken && collisionIndex < collisionSounds.Length) {
