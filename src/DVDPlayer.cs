@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System.Collections.Generic; //needed for Dictionaries
 
 [AddComponentMenu("Objects/DVDPlayer")]
 public class DVDPlayer : MonoBehaviour
@@ -21,7 +20,6 @@ public class DVDPlayer : MonoBehaviour
 	private float dvdTrayOriPos; //Private variable set to track the original position of the DVD tray.
 	private float dvdTrayTimeOffset; //Private variable set to calibrate the tray value with the door/tray/latch positions.
 	private bool dvdAchievement;
-	static Dictionary<string, int> jn;
 	
 	void Start ()
 	{
@@ -235,8 +233,8 @@ public class DVDPlayer : MonoBehaviour
 	
 	void UpdateDiscTimeDisplay() //Function to update time display of the playing disc in the DVD player.
 	{
-		int disctime = (int)discTime;
-		dvdDisplay.text = string.Format("{0:D2} : {1:D2} : {2:D2}", disctime / 3600 % 99, disctime / 60 % 60, disctime % 60);
+		int seconds = (int)discTime;
+		dvdDisplay.text = string.Format("{0:D2} : {1:D2} : {2:D2}", seconds / 3600 % 99, seconds / 60 % 60, seconds % 60);
 	}
 	
 	float CalculateTrayTimeOffset() //The function to offset the ellapsed time of what the tray position currently is.

@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 /**
- * @class Demoolish
+ * @class Demolish
  * 
  * all supports connected to root, if one not connected to root collapse
  * 
@@ -23,7 +23,7 @@ public class Demolish : MonoBehaviour {
 		Demolished
 	}
 	
-	private Disassemble dis0;
+	private Disassemble ownDis;
 	public SupportBeam[] supports;
 	public float supportThreshold = 0.5f;
 	public DemolishState demolishState;
@@ -31,7 +31,7 @@ public class Demolish : MonoBehaviour {
 	// Use this for initialization
 	void Start ()
 	{
-		dis0 = GetComponent<Disassemble>();
+		ownDis = GetComponent<Disassemble>();
 	}
 
 	void FixedUpdate()
@@ -56,11 +56,11 @@ public class Demolish : MonoBehaviour {
 					if (!isParentAssembled)
 					{
 						// check for 'parent' of legs, at the moment legs instantiate 'foundation'
-						Disassemble tmpDis = dis0;
-						while (tmpDis && tmpDis.transform.parent)
+						Disassemble ancestor = ownDis;
+						while (ancestor && ancestor.transform.parent)
 						{
-							tmpDis = tmpDis.transform.parent.GetComponent<Disassemble>();
-							if (tmpDis && dis.gameObject == tmpDis.gameObject)
+							ancestor = ancestor.transform.parent.GetComponent<Disassemble>();
+							if (ancestor && dis.gameObject == ancestor.gameObject)
 							{
 								isParentAssembled = true; // we already know this part is assembled
 							}
@@ -77,8 +77,8 @@ public class Demolish : MonoBehaviour {
 		{
 			print (this+" collapse");
 			demolishState = DemolishState.Demolished;
-			dis0.OnDisassemble(); // force
-			dis0.OnDisassemble(); // twice
+			ownDis.OnDisassemble(); // force
+			ownDis.OnDisassemble(); // twice
 		}
 	}
 	

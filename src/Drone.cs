@@ -24,7 +24,7 @@ public class Drone : MonoBehaviour {
 	Vector3 relativeVelocity;
 	float forwardTime;
 	float backTime;
-	float flyTime;  //for flyAngle
+	float flyPitch;  //for flyAngle
 
 	public void OnRightArrow(float deltatime) {
 		if (GetComponent<Rigidbody>() || !CheckPrerequisites()) {
@@ -58,8 +58,8 @@ public class Drone : MonoBehaviour {
 			acceleration = accelerationMultiplier;
 			steer = steerMultiplier * tempSteer;
 			if (steer == 0.0f) steer = .00001f;
-			if (Mathf.Abs(flyTime + (5.0f * deltatime)) < flyAngle) {
-				flyTime += 5.0f * deltatime;
+			if (Mathf.Abs(flyPitch + (5.0f * deltatime)) < flyAngle) {
+				flyPitch += 5.0f * deltatime;
 			}
 		}
 		else {
@@ -78,8 +78,8 @@ public class Drone : MonoBehaviour {
 			acceleration = -accelerationMultiplier;
 			steer = steerMultiplier * tempSteer;
 			if (steer == 0.0f) steer = .00001f;
-			if (Mathf.Abs(flyTime - (5.0f * deltatime)) < flyAngle) {
-				flyTime -= 5.0f * deltatime;
+			if (Mathf.Abs(flyPitch - (5.0f * deltatime)) < flyAngle) {
+				flyPitch -= 5.0f * deltatime;
 			}
 		}
 		else {
@@ -151,22 +151,21 @@ public class Drone : MonoBehaviour {
 				transform.Translate(0, ypos, 0, Space.World); //using Deltatime causes lesser height for the propeller.
 				if (isFly) {
 					transform.Translate(0, zpos, 0, Space.Self);
-					float zteer = -1.5f*steerMultiplier * tempSteer;
-					if (zteer == 0.0f) zteer = .00001f;
-					float xteer = 1.5f*steerMultiplier * flyTime;
+					float zSteer = -1.5f*steerMultiplier * tempSteer;
+					if (zSteer == 0.0f) zSteer = .00001f;
+					float xSteer = 1.5f*steerMultiplier * flyPitch;
 
-					Vector3 lerp = new Vector3(xteer, transform.localEulerAngles.y, zteer);
-					transform.localEulerAngles = lerp;
-					if (Mathf.Abs(flyTime) > 5) {
-						transform.Translate(0, 0, 0.1f*Mathf.Sin(0.017453292f*flyTime), Space.Self);
+					transform.localEulerAngles = new Vector3(xSteer, transform.localEulerAngles.y, zSteer);
+					if (Mathf.Abs(flyPitch) > 5) {
+						transform.Translate(0, 0, 0.1f*Mathf.Sin(Mathf.Deg2Rad*flyPitch), Space.Self);
 					}
-					if (Mathf.Abs(zteer) > 0.01f) transform.Translate(-0.1f*zteer*Time.deltaTime, 0, 0, Space.Self);
+					if (Mathf.Abs(zSteer) > 0.01f) transform.Translate(-0.1f*zSteer*Time.deltaTime, 0, 0, Space.Self);
 				}
 				
 			}
-			Vector3 addAcc = relativeVelocity + (acceleration * forwardDirection * Time.deltaTime) - (drag * relativeVelocity);
-			if ((addAcc.magnitude / Time.deltaTime) < topSpeed) {
-				relativeVelocity = addAcc;
+			Vector3 newVelocity = relativeVelocity + (acceleration * forwardDirection * Time.deltaTime) - (drag * relativeVelocity);
+			if ((newVelocity.magnitude / Time.deltaTime) < topSpeed) {
+				relativeVelocity = newVelocity;
 			}
 			if ((relativeVelocity.magnitude / Time.deltaTime) <= 0.01f) {
 				relativeVelocity = Vector3.zero;

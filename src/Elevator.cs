@@ -137,18 +137,18 @@ public class Elevator : MonoBehaviour
         dis = GetComponent<Disassemble>();
 
         //fix elevator postion issue
-        GameObject elevatorPositionCopy = new GameObject(elevatorPosition.name + " Pos");
-        elevatorPositionCopy.transform.position = elevatorPosition.transform.position;
-        elevatorPositionCopy.transform.rotation = elevatorPosition.transform.rotation;
-        elevatorPositionCopy.transform.parent = elevatorPosition.transform.parent;
-        elevatorPosition = elevatorPositionCopy;
+        GameObject positionCopy = new GameObject(elevatorPosition.name + " Pos");
+        positionCopy.transform.position = elevatorPosition.transform.position;
+        positionCopy.transform.rotation = elevatorPosition.transform.rotation;
+        positionCopy.transform.parent = elevatorPosition.transform.parent;
+        elevatorPosition = positionCopy;
 
         for (int i = 0; i < floorPositions.Length; ++i)
         {
-            elevatorPositionCopy = new GameObject(floorPositions[i].name + " Pos");
-            elevatorPositionCopy.transform.position = floorPositions[i].transform.position;
-            elevatorPositionCopy.transform.rotation = floorPositions[i].transform.rotation;
-            floorPositions[i] = elevatorPositionCopy;
+            positionCopy = new GameObject(floorPositions[i].name + " Pos");
+            positionCopy.transform.position = floorPositions[i].transform.position;
+            positionCopy.transform.rotation = floorPositions[i].transform.rotation;
+            floorPositions[i] = positionCopy;
         }
     }
 
@@ -474,8 +474,8 @@ public class Elevator : MonoBehaviour
         if (elevatorFreeFall || counterweightFreeFall)
         {
             PlayOneShot(crashSound);
-            Disassemble[] dis = elevator.GetComponentsInChildren<Disassemble>();
-            foreach (Disassemble d in dis)
+            Disassemble[] parts = elevator.GetComponentsInChildren<Disassemble>();
+            foreach (Disassemble d in parts)
             {
                 if (d.collisionThreshold != Mathf.Infinity)
                 {

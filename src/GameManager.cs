@@ -177,11 +177,10 @@ public class GameManager
     }
 
     public bool AreAllLevelsCompleted () {
-        bool res = true;
         foreach (bool c in save.levelsCompleted) {
             if (!c) return false;
         }
-        return res;
+        return true;
     }
 
     public int GetScore () {

@@ -53,7 +53,7 @@ public class Glass : MonoBehaviour
         {
             // Particle renderers are skipped, so shard effects stay visible while the solid glass
             // disappears.
-            Renderer[] renderers = glass.gameObject.GetComponentsInChildren<Renderer>();
+            Renderer[] renderers = glass.GetComponentsInChildren<Renderer>();
             foreach(Renderer renderer in renderers)
             {
                 if(renderer is ParticleRenderer)

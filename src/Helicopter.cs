@@ -23,7 +23,7 @@ public class Helicopter : MonoBehaviour
     public Vector3 carUpAxis = Vector3.zero;
     public Vector3 steerAxis = Vector3.zero;
     /// <summary>
-    /// Limit in degrees for both tempSteer (roll) and flyTime (pitch); any update that would reach
+    /// Limit in degrees for both tempSteer (roll) and flyPitch; any update that would reach
     /// it is dropped.
     /// </summary>
     public float flyAngle = 45f;
@@ -70,7 +70,7 @@ public class Helicopter : MonoBehaviour
     /// <summary>
     /// Accumulated pitch input; it tilts the body and drives the forward drift.
     /// </summary>
-    float flyTime;
+    float flyPitch;
     /// <summary>
     /// Subtracted from forwardTime so that time held before spin-up finished does not count toward
     /// pitch; it is reset to 0 on release.
@@ -254,18 +254,18 @@ public class Helicopter : MonoBehaviour
 
                 // Pitch grows by 5 times the previous call's forwardTime, staying within
                 // ±flyAngle.
-                if (Mathf.Abs(flyTime + 5f * forwardTime) < flyAngle)
+                if (Mathf.Abs(flyPitch + 5f * forwardTime) < flyAngle)
                 {
-                    flyTime += 5f * forwardTime;
+                    flyPitch += 5f * forwardTime;
                 }
             }
         }
         else if (backTime == 0f)
         {
             acceleration = directCollective;
-            if (Mathf.Abs(flyTime + directCyclicY) < flyAngle)
+            if (Mathf.Abs(flyPitch + directCyclicY) < flyAngle)
             {
-                flyTime += directCyclicY;
+                flyPitch += directCyclicY;
             }
         }
         if (deltatime == 0f)
@@ -320,9 +320,9 @@ public class Helicopter : MonoBehaviour
             if (steer == 0f) steer = 0.00001f;
 
             // Uses backTime from the previous call, because backTime is only updated below.
-            if (Mathf.Abs(flyTime - 5f * backTime) < flyAngle)
+            if (Mathf.Abs(flyPitch - 5f * backTime) < flyAngle)
             {
-                flyTime -= 5f * backTime;
+                flyPitch -= 5f * backTime;
             }
         }
         else if (forwardTime == 0f)
@@ -344,16 +344,16 @@ public class Helicopter : MonoBehaviour
 
     public void OnCyclic(Quaternion angle)
     {
-        float psi;
-        Vector3 vec;
+        float tiltAngle;
+        Vector3 tiltAxis;
         // Splits the stick rotation into parts about the forward and left axes, scaled so 15
         // degrees gives 1. For example, a 30-degree tilt purely about forward gives directCyclicX
         // 2 and directCyclicY 0.
-        angle.ToAngleAxis(out psi, out vec);
-        float dot = Vector3.Dot(vec, Vector3.forward);
-        float dot2 = Vector3.Dot(vec, Vector3.left);
-        directCyclicX = dot * psi / 15f;
-        directCyclicY = dot2 * psi / 15f;
+        angle.ToAngleAxis(out tiltAngle, out tiltAxis);
+        float forwardPart = Vector3.Dot(tiltAxis, Vector3.forward);
+        float leftPart = Vector3.Dot(tiltAxis, Vector3.left);
+        directCyclicX = forwardPart * tiltAngle / 15f;
+        directCyclicY = leftPart * tiltAngle / 15f;
     }
 
     public void OnCollective(float angle)
@@ -478,7 +478,7 @@ public class Helicopter : MonoBehaviour
                 state = HelicopterState.Started;
                 forwardModifier = forwardTime;
                 forwardTime = 0.0001f;
-                flyTime = 0;
+                flyPitch = 0;
             }
         }
 
@@ -489,9 +489,9 @@ public class Helicopter : MonoBehaviour
             isFlying = transform.position.y > minHeight + 0.2f;
 
             // Drag applies only when not flying, and it doubles when there is a Rigidbody.
-            float fd1 = dragMultiplier;
+            float drag = dragMultiplier;
             if (isFlying == true)
-                fd1 = 0;
+                drag = 0;
 
             // Landing: on the ground with neither arrow held, the rotors stop, inputs reset, and
             // the rest rotation takes the current yaw.
@@ -506,7 +506,7 @@ public class Helicopter : MonoBehaviour
                     }
                 }
                 state = HelicopterState.Stopped;
-                flyTime = 0;
+                flyPitch = 0;
                 acceleration = 0f;
                 tempSteer = 0;
                 originalRotation = Quaternion.AngleAxis(transform.rotation.eulerAngles.y - originalRotation.eulerAngles.y, Vector3.up) * originalRotation;
@@ -514,62 +514,61 @@ public class Helicopter : MonoBehaviour
 
             if (GetComponent<Rigidbody>() != null)
             {
-                fd1 = 2.0f * dragMultiplier;
+                drag = 2.0f * dragMultiplier;
             }
 
             // Climbs 0.1 per physics step while thrust is non-zero; with zero thrust there is no
             // climb and a 0.04 local sink once flying.
-            float h = 0.1f;
-            float g = 0f;
+            float climb = 0.1f;
+            float sink = 0f;
             if (acceleration == 0f)
             {
-                h = 0;
-                g = -0.04f;
+                climb = 0;
+                sink = -0.04f;
             }
 
             // Clamps the step so the position stays between minHeight and maxHeight; e.g. at y
-            // 2.95 with maxHeight 3, h becomes 0.05.
-            if (transform.position.y + h < minHeight)
-                h = minHeight - transform.position.y;
-            if (transform.position.y + h > maxHeight)
-                h = maxHeight - transform.position.y;
+            // 2.95 with maxHeight 3, climb becomes 0.05.
+            if (transform.position.y + climb < minHeight)
+                climb = minHeight - transform.position.y;
+            if (transform.position.y + climb > maxHeight)
+                climb = maxHeight - transform.position.y;
 
             if (GetComponent<Rigidbody>() == null)
             {
                 if (state == HelicopterState.Started)
                 {
-                    transform.Translate(0, h, 0, Space.World);
+                    transform.Translate(0, climb, 0, Space.World);
                     if (isFlying == true)
                     {
-                        transform.Translate(0, g, 0, Space.Self);
+                        transform.Translate(0, sink, 0, Space.Self);
 
-                        // Roll (z) comes from tempSteer and pitch (x) from flyTime, both scaled by
+                        // Roll (z) comes from tempSteer and pitch (x) from flyPitch, both scaled by
                         // 1.5 × steerMultiplier and flipped when forwardDirection points along
                         // negative z. Yaw adds 3 × steerMultiplier × the pedal difference each
                         // step.
-                        float dt = -1.5f * steerMultiplier * tempSteer * Mathf.Sign(forwardDirection.z);
+                        float rollAngle = -1.5f * steerMultiplier * tempSteer * Mathf.Sign(forwardDirection.z);
 
-                        if (dt == 0)
-                            dt = 0.00001f;
+                        if (rollAngle == 0)
+                            rollAngle = 0.00001f;
 
-                        float dr = 1.5f * steerMultiplier * flyTime * Mathf.Sign(forwardDirection.z);
-                        float dh = 3 * steerMultiplier * (rightPedalTime - leftPedalTime);
-                        Vector3 vat = new Vector3(dr, transform.localEulerAngles.y + dh, dt);
-                        transform.localEulerAngles = vat;
+                        float pitchAngle = 1.5f * steerMultiplier * flyPitch * Mathf.Sign(forwardDirection.z);
+                        float yawStep = 3 * steerMultiplier * (rightPedalTime - leftPedalTime);
+                        transform.localEulerAngles = new Vector3(pitchAngle, transform.localEulerAngles.y + yawStep, rollAngle);
 
                         // A pitch above 5 moves the body along forwardDirection by 0.2 ×
-                        // sin(pitch), kept horizontal; e.g. flyTime 30 gives a step of 0.1.
-                        if (Mathf.Abs(flyTime) > 5f)
+                        // sin(pitch), kept horizontal; e.g. flyPitch 30 gives a step of 0.1.
+                        if (Mathf.Abs(flyPitch) > 5f)
                         {
-                            Vector3 vad = transform.TransformDirection(0.2f * Mathf.Sin(Mathf.Deg2Rad * flyTime) * forwardDirection);
-                            transform.Translate(Vector3.ProjectOnPlane(vad, Vector3.up), Space.World);
+                            Vector3 drift = transform.TransformDirection(0.2f * Mathf.Sin(Mathf.Deg2Rad * flyPitch) * forwardDirection);
+                            transform.Translate(Vector3.ProjectOnPlane(drift, Vector3.up), Space.World);
                         }
 
                         // Banking also slides the body sideways in proportion to the roll angle.
-                        if (Mathf.Abs(dt) > 0.01f)
+                        if (Mathf.Abs(rollAngle) > 0.01f)
                         {
-                            Vector3 dvat = transform.TransformDirection(-0.1f * dt * Time.deltaTime, 0, 0);
-                            transform.Translate(Vector3.ProjectOnPlane(dvat, Vector3.up), Space.World);
+                            Vector3 slide = transform.TransformDirection(-0.1f * rollAngle * Time.deltaTime, 0, 0);
+                            transform.Translate(Vector3.ProjectOnPlane(slide, Vector3.up), Space.World);
                         }
                     }
 
@@ -578,12 +577,12 @@ public class Helicopter : MonoBehaviour
             }
 
             // relativeVelocity is a per-step displacement: it gains acceleration along
-            // forwardDirection and loses fd1 of itself. The new value is accepted only while its
+            // forwardDirection and loses drag of itself. The new value is accepted only while its
             // per-second speed stays below topSpeed, and tiny speeds snap to zero.
-            Vector3 temprel = relativeVelocity + acceleration * forwardDirection * Time.deltaTime - fd1 * relativeVelocity;
-            if (temprel.magnitude / Time.deltaTime < topSpeed)
+            Vector3 newVelocity = relativeVelocity + acceleration * forwardDirection * Time.deltaTime - drag * relativeVelocity;
+            if (newVelocity.magnitude / Time.deltaTime < topSpeed)
             {
-                relativeVelocity = temprel;
+                relativeVelocity = newVelocity;
             }
             if (relativeVelocity.magnitude / Time.deltaTime <= 0.01f)
             {
