@@ -6,14 +6,14 @@ using UnityEngine;
 
 public class LensFlareMover : MonoBehaviour {
     public GameObject moveCamera;
-    private Vector3 lensFlareDirection;
+    private Vector3 cameraOffset;
 
     void Start () {
-        if (moveCamera) lensFlareDirection = transform.position - moveCamera.transform.position;
+        if (moveCamera) cameraOffset = transform.position - moveCamera.transform.position;
     }
 
     void Update ()
     {
-        if (moveCamera) transform.position = moveCamera.transform.position + lensFlareDirection;
+        if (moveCamera) transform.position = moveCamera.transform.position + cameraOffset;
     }
 }

@@ -14,7 +14,7 @@ public class Liquid : MonoBehaviour
 	public GameObject[] liquidListeners = new GameObject[0];
 	public GameObject liquid;
 	public ParticleEmitter liquidSplash;
-	public UnityEngine.ParticleSystem liquidSplashSystem;
+	public ParticleSystem liquidSplashSystem;
 	public AudioClip splashSoundClip;
 	public GameObject targetCollider;
 	Vector3 oriLiquidPosition;
@@ -70,15 +70,15 @@ public class Liquid : MonoBehaviour
 		{
 			if (liquidSplash)
 			{
-				ParticleEmitter newLiquidSlash = (ParticleEmitter)Instantiate(liquidSplash, liquidSplash.transform.position, liquidSplash.transform.rotation);
-				newLiquidSlash.emit = true;
-				newLiquidSlash.transform.parent = transform;
+				ParticleEmitter newLiquidSplash = Instantiate(liquidSplash, liquidSplash.transform.position, liquidSplash.transform.rotation);
+				newLiquidSplash.emit = true;
+				newLiquidSplash.transform.parent = transform;
 			}
 			if (liquidSplashSystem)
 			{
-				UnityEngine.ParticleSystem newLiquidSlash = (UnityEngine.ParticleSystem)Instantiate(liquidSplashSystem, liquidSplashSystem.transform.position, liquidSplashSystem.transform.rotation);
-				newLiquidSlash.gameObject.SetActive(true);
-				newLiquidSlash.Play();
+				ParticleSystem newLiquidSplash = Instantiate(liquidSplashSystem, liquidSplashSystem.transform.position, liquidSplashSystem.transform.rotation);
+				newLiquidSplash.gameObject.SetActive(true);
+				newLiquidSplash.Play();
 			}
 			foreach (WaterTile tile in liquid.GetComponentsInChildren<WaterTile>())
 			{

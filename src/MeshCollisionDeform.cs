@@ -41,7 +41,7 @@ public class MeshCollisionDeform : MonoBehaviour {
 	public void OnMeshForce(Vector4 originPosAndForce){
 	}
 	
-	public void OnMeshForce(Vector3 cppoint, Vector3 cpdirection, float velocity){
+	public void OnMeshForce(Vector3 point, Vector3 direction, float velocity){
 		for(int i=0;i<meshfilters.Length;i++){
 			if(meshfilters[i] == null) continue;
 			
@@ -51,14 +51,14 @@ public class MeshCollisionDeform : MonoBehaviour {
 			for(int v=0;v<vertices.Length;v++){
 				// A rough world position: the vertex is scaled by this object's localScale, then
 				// rotated and offset by the filter's own transform.
-				Vector3 sv = Vector3.Scale(vertices[v] , transform.localScale);
-				Vector3 wv = meshfilters[i].transform.position + meshfilters[i].transform.rotation * sv;
+				Vector3 scaledVertex = Vector3.Scale(vertices[v] , transform.localScale);
+				Vector3 worldVertex = meshfilters[i].transform.position + meshfilters[i].transform.rotation * scaledVertex;
 				
 				// The affected radius is the speed capped at demolutionRange, and the push is the
 				// speed capped at maxCollisionStrength. At speed 3 with range 1 and max 10,
 				// vertices within 1 unit move 3 units.
-				if( (wv - cppoint).magnitude < Mathf.Clamp(velocity, 0, demolutionRange)){
-					vertices[v] += Mathf.Clamp(velocity, 0,  maxCollisionStrength) * meshfilters[i].transform.InverseTransformDirection(cpdirection);
+				if( (worldVertex - point).magnitude < Mathf.Clamp(velocity, 0, demolutionRange)){
+					vertices[v] += Mathf.Clamp(velocity, 0,  maxCollisionStrength) * meshfilters[i].transform.InverseTransformDirection(direction);
 					dirty = true;
 				}
 			}

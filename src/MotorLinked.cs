@@ -24,9 +24,9 @@ public class MotorLinked : MonoBehaviour
     // Apply a rotation to this game object.
     public void OnLinkedMotor(float rotationAngle)
     {
-        var lea = transform.localEulerAngles;
-        lea = Vector3.Scale(lea, linkedRotationMask) + rotationAngle * linkedRotationDirection;
-        transform.localEulerAngles = lea;
+        var euler = transform.localEulerAngles;
+        euler = Vector3.Scale(euler, linkedRotationMask) + rotationAngle * linkedRotationDirection;
+        transform.localEulerAngles = euler;
     }
 
     // Update is called once per frame

@@ -38,7 +38,7 @@ public class ProjectileLauncher : MonoBehaviour
         }
 
         //Creates the projectile at the prefab's position and launches it
-        projectile = (GameObject)Instantiate(projectilePrefab, projectilePrefab.transform.position, projectilePrefab.transform.rotation);
+        projectile = Instantiate(projectilePrefab, projectilePrefab.transform.position, projectilePrefab.transform.rotation);
         projectile.transform.localScale = projectilePrefab.transform.lossyScale;
         projectile.SetActive(true);
         projectile.SendMessage("OnLaunch");

@@ -26,9 +26,9 @@ public class PropellerAngle : MonoBehaviour
         if (!canOn)
             return;
 
-        Vector3 d = controlRod.position - controlParent.position - controlPos;
-        float a = Vector3.Dot(d, controlAxis == Vector3.zero ? d.normalized : controlAxis);
-        float rotAngle = Mathf.Asin(a / rotationRadius) * Mathf.Rad2Deg;
+        Vector3 rodOffset = controlRod.position - controlParent.position - controlPos;
+        float travel = Vector3.Dot(rodOffset, controlAxis == Vector3.zero ? rodOffset.normalized : controlAxis);
+        float rotAngle = Mathf.Asin(travel / rotationRadius) * Mathf.Rad2Deg;
 
         if (float.IsNaN(rotAngle))
             return;

@@ -65,14 +65,14 @@ public class Reconstrain : MonoBehaviour
         StartCoroutine(OnConstraint(ConstraintCondition.Detach));
     }
 
-    public void OnLinkedMovement(float tempDistanceMoved)
+    public void OnLinkedMovement(float distance)
     {
         if (constraintIndex < constraints.Length)
         {
             if (constraints[constraintIndex].constrainCondition == ConstraintCondition.OnMove)
             {
-                if (dis.constrainMinDistance != 0 && tempDistanceMoved <= dis.constrainMinDistance ||
-                    dis.constrainDistance != 0 && tempDistanceMoved >= dis.constrainDistance)
+                if (dis.constrainMinDistance != 0 && distance <= dis.constrainMinDistance ||
+                    dis.constrainDistance != 0 && distance >= dis.constrainDistance)
                 {
                     dis.ResetProgressTransform();
                     StartCoroutine(OnConstraint(ConstraintCondition.OnMove));
@@ -81,14 +81,14 @@ public class Reconstrain : MonoBehaviour
         }
     }
 
-    public void OnLinkedRotation(float tempDistanceRotated)
+    public void OnLinkedRotation(float angle)
     {
         if (constraintIndex < constraints.Length)
         {
             if (constraints[constraintIndex].constrainCondition == ConstraintCondition.OnMove)
             {
-                if (dis.rotationMinAngle != 0 && tempDistanceRotated <= dis.rotationMinAngle ||
-                    dis.rotationAngle != 0 && tempDistanceRotated >= dis.rotationAngle)
+                if (dis.rotationMinAngle != 0 && angle <= dis.rotationMinAngle ||
+                    dis.rotationAngle != 0 && angle >= dis.rotationAngle)
                 {
                     dis.ResetProgressTransform();
                     StartCoroutine(OnConstraint(ConstraintCondition.OnMove));
@@ -120,29 +120,29 @@ public class Reconstrain : MonoBehaviour
         yield return 0;
     }
 
-    void SetDisassemble(Constraint cons)
+    void SetDisassemble(Constraint constraint)
     {
         dis.ResetProgressTransform();
-        dis.constrainDirection = cons.constrainDirection;
-        dis.constrainMandatory = cons.constrainMandatory;
-        dis.constrainMinDistance = cons.constrainMinDistance;
-        dis.constrainDistance = cons.constrainDistance;
+        dis.constrainDirection = constraint.constrainDirection;
+        dis.constrainMandatory = constraint.constrainMandatory;
+        dis.constrainMinDistance = constraint.constrainMinDistance;
+        dis.constrainDistance = constraint.constrainDistance;
 
-        dis.rotationDirection = cons.rotationDirection;
-        dis.rotationMandatory = cons.rotationMandatory;
-        dis.rotationMinAngle = cons.rotationMinAngle;
-        dis.rotationAngle = cons.rotationAngle;
+        dis.rotationDirection = constraint.rotationDirection;
+        dis.rotationMandatory = constraint.rotationMandatory;
+        dis.rotationMinAngle = constraint.rotationMinAngle;
+        dis.rotationAngle = constraint.rotationAngle;
 
-        dis.freeRotation = cons.freeRotation;
+        dis.freeRotation = constraint.freeRotation;
 
-        dis.disassembleOnExceedMinConstraint = cons.disassembleOnExceedMinConstraint;
-        dis.disassembleOnExceedConstraint = cons.disassembleOnExceedConstraint;
-        dis.renableCollisionsOnDisassemble = cons.renableCollisionsOnDisassemble;
-        dis.canDisassemble = cons.canDisassemble;
+        dis.disassembleOnExceedMinConstraint = constraint.disassembleOnExceedMinConstraint;
+        dis.disassembleOnExceedConstraint = constraint.disassembleOnExceedConstraint;
+        dis.renableCollisionsOnDisassemble = constraint.renableCollisionsOnDisassemble;
+        dis.canDisassemble = constraint.canDisassemble;
 
-        if (cons.setDisassembleState)
-            dis.disassembleState = cons.disassembleState;
-        if (cons.setDisassembleSound)
-            dis.disassembleSound = cons.disassembleSound;
+        if (constraint.setDisassembleState)
+            dis.disassembleState = constraint.disassembleState;
+        if (constraint.setDisassembleSound)
+            dis.disassembleSound = constraint.disassembleSound;
     }
 }

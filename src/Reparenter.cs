@@ -32,9 +32,9 @@ public class Reparenter : MonoBehaviour
 
     void AddAttached(GameObject gm)
     {
-        GameObject[] newAttached = new GameObject[attachedObjects.Length + 0x1];
+        GameObject[] newAttached = new GameObject[attachedObjects.Length + 1];
         System.Array.Copy(attachedObjects, newAttached, attachedObjects.Length);
-        newAttached[newAttached.Length - 0x1] = gm;
+        newAttached[newAttached.Length - 1] = gm;
         attachedObjects = newAttached;
     }
 
@@ -45,41 +45,41 @@ public class Reparenter : MonoBehaviour
 
         if (transform.parent)
         {
-            foreach (Transform tt in transform)
+            foreach (Transform child in transform)
             {
                 attached = false;
                 foreach (GameObject attachGm in attachedObjects)
                 {
-                    if (attachGm == tt.gameObject)
+                    if (attachGm == child.gameObject)
                     {
                         attached = true;
                         break;
                     }
                 }
 
-                if (tt.gameObject.layer == LayerMask.NameToLayer("Shadow"))
+                if (child.gameObject.layer == LayerMask.NameToLayer("Shadow"))
                     attached = true;
 
                 if (!attached)
                 {
-                    transformToReparent.Add(tt);
+                    transformToReparent.Add(child);
                 }
             }
 
-            foreach (Transform tt in transformToReparent)
+            foreach (Transform child in transformToReparent)
             {
-                print("reparent " + tt + " to " + transform.parent);
-                tt.parent = transform.parent;
+                print("reparent " + child + " to " + transform.parent);
+                child.parent = transform.parent;
 
-                if (tt.GetComponent<Disassemble>())
+                if (child.GetComponent<Disassemble>())
                 {
-                    tt.GetComponent<Disassemble>().ResetProgressTransform();
+                    child.GetComponent<Disassemble>().ResetProgressTransform();
                 }
 
-                Reparenter reparent = transform.parent.GetComponent<Reparenter>();
-                if (reparent)
+                Reparenter parentReparenter = transform.parent.GetComponent<Reparenter>();
+                if (parentReparenter)
                 {
-                    reparent.AddAttached(tt.gameObject);
+                    parentReparenter.AddAttached(child.gameObject);
                 }
             }
         }

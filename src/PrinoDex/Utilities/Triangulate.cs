@@ -48,18 +48,18 @@ namespace PrinoDex.Utilities
 				if (nv <= v)
 					v = 0;     //new v
 				
-				int _w = v + 1;
-				if (nv <= _w)
-					_w = 0;     //next
+				int w = v + 1;
+				if (nv <= w)
+					w = 0;     //next
 				
-				if (Snip(u, v, _w, nv, V))
+				if (Snip(u, v, w, nv, V))
 				{
 					int a, b, c, s, t;
 
 					//true names of the vertices
 					a = V[u]; 
 					b = V[v]; 
-					c = V[_w];
+					c = V[w];
 
 					//output Triangle
 					indices.Add(a);
