@@ -35,7 +35,7 @@ public class EspressoShot : MonoBehaviour
     /// re-enables the other buttons.
     /// </summary>
     bool disassembled;
-    Disassemble portafilterTarget0;
+    Disassemble portafilterTarget;
     AudioSource pumpAudioSrc;
 
     // Use this for initialization
@@ -116,13 +116,13 @@ public class EspressoShot : MonoBehaviour
             // the second is disassembled: i = 0 is chosen and the loop breaks.
             for (int i = 0; i < portafilterTargets.Length; i++)
             {
-                portafilterTarget0 = portafilterTargets[i];
+                portafilterTarget = portafilterTargets[i];
                 if (i < portafilterTargets.Length - 1 && portafilterTargets[i + 1].GetDisassembled())
                     break;
             }
         }
 
-        emitters = portafilterTarget0.GetComponentsInChildren<ParticleSystem>();
+        emitters = portafilterTarget.GetComponentsInChildren<ParticleSystem>();
         foreach (ParticleSystem p in emitters)
         {
             if (isOn)
@@ -168,7 +168,7 @@ public class EspressoShot : MonoBehaviour
         // early exit.
         currentTime = 0;
         isOn = false;
-        emitters = portafilterTarget0.GetComponentsInChildren<ParticleSystem>();
+        emitters = portafilterTarget.GetComponentsInChildren<ParticleSystem>();
         foreach (ParticleSystem p in emitters)
         {
             p.Stop();

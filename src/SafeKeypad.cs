@@ -48,13 +48,13 @@ public class SafeKeypad : MonoBehaviour
 						}
 
 						if (transform.parent) {
-								var disp = transform.parent.GetComponent<Disassemble> ();
-								if (disp) {
-										disp.canDisassemble = true;
+								var parentDis = transform.parent.GetComponent<Disassemble> ();
+								if (parentDis) {
+										parentDis.canDisassemble = true;
 								}
-								var typedisarray = transform.parent.GetComponentsInChildren<Disassemble> ();
-								foreach (var typedis in typedisarray) {
-										typedis.canDisassemble = true;
+								var childParts = transform.parent.GetComponentsInChildren<Disassemble> ();
+								foreach (var part in childParts) {
+										part.canDisassemble = true;
 								}
 						}
 

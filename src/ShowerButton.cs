@@ -99,12 +99,12 @@ public class ShowerButton : MonoBehaviour
 					}
 				}
 
-				var emitters2 = showerTarget.GetComponentsInChildren<ParticleEmitter> ();
-				foreach (var em in emitters2) {
+				var targetEmitters = showerTarget.GetComponentsInChildren<ParticleEmitter> ();
+				foreach (var em in targetEmitters) {
 						em.emit = isOn;
 				}
-				var pss2 = showerTarget.GetComponentsInChildren<ParticleSystem> ();
-				foreach (var ps in pss2) {
+				var targetSystems = showerTarget.GetComponentsInChildren<ParticleSystem> ();
+				foreach (var ps in targetSystems) {
 						if (isOn) {
 								ps.Play ();
 						} else {

@@ -67,8 +67,8 @@ public class Sink : MonoBehaviour
 				RippleWater ();
 
 				if (volume > 0) {
-						var tup = transform.TransformDirection (cupUpAxis);
-						if (Vector3.Dot (tup, Vector3.down) > 0) {
+						var cupUp = transform.TransformDirection (cupUpAxis);
+						if (Vector3.Dot (cupUp, Vector3.down) > 0) {
 								WaterSplash ();
 						}
 				}
@@ -77,11 +77,11 @@ public class Sink : MonoBehaviour
 		private void WaterSplash ()
 		{
 				if (liquidSplash) {
-						var pemit = Instantiate (liquidSplash, liquidSplash.transform.position, liquidSplash.transform.rotation) as ParticleEmitter;
+						var pemit = Instantiate (liquidSplash, liquidSplash.transform.position, liquidSplash.transform.rotation);
 						pemit.emit = true;
 				}
 				if (liquidSplashSystem) {
-						var psyst = Instantiate (liquidSplashSystem, liquidSplashSystem.transform.position, liquidSplashSystem.transform.rotation) as ParticleSystem;
+						var psyst = Instantiate (liquidSplashSystem, liquidSplashSystem.transform.position, liquidSplashSystem.transform.rotation);
 						psyst.Play ();
 				}
 				liquid.SetActive (false);
@@ -98,18 +98,18 @@ public class Sink : MonoBehaviour
 						audiosrc.Play ();
 						Destroy (go, audiosrc.clip.length);
 				}
-				foreach (GameObject rl in sinkListeners) {
-						rl.SendMessage ("OnSinkEmpty", true, SendMessageOptions.DontRequireReceiver);
+				foreach (GameObject sl in sinkListeners) {
+						sl.SendMessage ("OnSinkEmpty", true, SendMessageOptions.DontRequireReceiver);
 				}
 		}
 
 		private void RippleWater ()
 		{
-				var ws = liquid.GetComponent<UnityStandardAssets.Water.WaterBase> ();
-				if (ws) {
-						var vec = ws.sharedMaterial.GetVector ("_DistortParams");
+				var water = liquid.GetComponent<UnityStandardAssets.Water.WaterBase> ();
+				if (water) {
+						var vec = water.sharedMaterial.GetVector ("_DistortParams");
 						vec.y = Mathf.MoveTowards (vec.y, rippleTo, 0.05f * Time.deltaTime);
-						ws.sharedMaterial.SetVector ("_DistortParams", vec);
+						water.sharedMaterial.SetVector ("_DistortParams", vec);
 				}
 		}
 

@@ -14,10 +14,6 @@ public class SliderReparent : MonoBehaviour
 		public SliderSection[] sections;
 		private Disassemble dis;
 
-		public SliderReparent ()
-		{
-		}
-
 		protected void Start ()
 		{
 				dis = GetComponent<Disassemble> ();

@@ -52,20 +52,20 @@ public class Splash : MonoBehaviour
 						var splashPos = otherCollider.gameObject.transform.position;
 						splashPos.y = GetComponent<Collider> ().bounds.max.y;
 						if (splashPrefab) {
-								var pemit = Instantiate (splashPrefab, splashPos, Quaternion.identity) as ParticleEmitter;
+								var pemit = Instantiate (splashPrefab, splashPos, Quaternion.identity);
 								pemit.emit = true;
 						}
 						if (ripplePrefab) {
-								var rip = Instantiate (ripplePrefab, splashPos, ripplePrefab.transform.rotation) as GameObject;
+								var rip = Instantiate (ripplePrefab, splashPos, ripplePrefab.transform.rotation);
 								rip.SetActive (true);
 						}
 						if (splashSystemPrefab) {
-								var psyst = Instantiate (splashSystemPrefab, splashPos, splashSystemPrefab.transform.rotation) as ParticleSystem;
+								var psyst = Instantiate (splashSystemPrefab, splashPos, splashSystemPrefab.transform.rotation);
 								psyst.gameObject.SetActive (true);
 								psyst.Play ();
 						}
 						if (rippleSystemPrefab) {
-								var rsyst = Instantiate (rippleSystemPrefab, splashPos, rippleSystemPrefab.transform.rotation) as ParticleSystem;
+								var rsyst = Instantiate (rippleSystemPrefab, splashPos, rippleSystemPrefab.transform.rotation);
 								rsyst.gameObject.SetActive (true);
 								rsyst.Play ();
 						}
@@ -97,14 +97,14 @@ public class Splash : MonoBehaviour
 		private static float CalculateArea (GameObject gm)
 		{
 				var disassembleRoot = gm;
-				var parentyr = gm.transform.parent;
-				while (parentyr) {
-						var dis = parentyr.GetComponent<Disassemble> ();
+				var parent = gm.transform.parent;
+				while (parent) {
+						var dis = parent.GetComponent<Disassemble> ();
 						if (dis) {
-								disassembleRoot = parentyr.gameObject;
-								parentyr = disassembleRoot.transform.parent;
+								disassembleRoot = parent.gameObject;
+								parent = disassembleRoot.transform.parent;
 						} else {
-								parentyr = null;
+								parent = null;
 						}
 				}
 				var boxcols = disassembleRoot.GetComponentsInChildren<Collider> ();

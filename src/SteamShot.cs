@@ -17,7 +17,7 @@ public class SteamShot : MonoBehaviour
 		private float currentTime;
 		private bool isOn;
 		private bool shootWater;
-		private Disassemble portafilterTarget0;
+		private Disassemble portafilterTarget;
 		private AudioSource pumpAudioSrc;
 		private float knobAngle;
 		private bool canOn = true;
@@ -111,7 +111,7 @@ public class SteamShot : MonoBehaviour
 								}
 						}
 						for (int i = 0; i < portafilterTargets.Length; i++) {
-								portafilterTarget0 = portafilterTargets [i];
+								portafilterTarget = portafilterTargets [i];
 								if (i < portafilterTargets.Length - 1) {
 										if (portafilterTargets [i + 1].GetDisassembled ()) {
 												break;
@@ -120,8 +120,8 @@ public class SteamShot : MonoBehaviour
 						}
 				}
 
-				var pss2 = portafilterTarget0.GetComponentsInChildren<ParticleSystem> ();
-				foreach (var ps in pss2) {
+				var targetSystems = portafilterTarget.GetComponentsInChildren<ParticleSystem> ();
+				foreach (var ps in targetSystems) {
 						if (ps.name == emitterName) {
 								if (isOn && shootWater) {
 										ps.Play ();

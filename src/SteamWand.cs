@@ -5,10 +5,6 @@ public class SteamWand : MonoBehaviour
 {
 		private Disassemble dis;
 
-		public SteamWand ()
-		{
-		}
-
 		protected void Start ()
 		{
 				dis = GetComponent<Disassemble> ();

@@ -137,7 +137,7 @@ public class Submarine : MonoBehaviour
 		}
 	}
 	
-	// when activated, rotates the submarine's diving planes down in orde rto descend
+	// when activated, rotates the submarine's diving planes down in order to descend
 	public void OnDescentArrow(float deltatime)
 	{
 		descentArrow = deltatime;

@@ -161,7 +161,7 @@ public class Tank : MonoBehaviour
 	// when activated, will try to fire the weapon
 	public void OnFire(float fireTime)
 	{
-		fireButton = (fireTime > 0) ? true : false;
+		fireButton = fireTime > 0;
 	}
 	
 	// when activated, sends a message that the steering wheel is being rotated
@@ -195,7 +195,7 @@ public class Tank : MonoBehaviour
 			}
 		}
 		
-		CollisionSound looper = tankBody.GetComponent<CollisionSound>();
+		CollisionSound collisionSound = tankBody.GetComponent<CollisionSound>();
 		
 		//turn off the driving system if any of the prerequisites are broken
 		foreach (Disassemble d in prerequisites)
@@ -209,14 +209,14 @@ public class Tank : MonoBehaviour
 		//detect if the tank should be flipped or functioning properly
 		if (Vector3.Dot(tankBody.transform.TransformDirection(carUpAxis), Vector3.up) > 0.25f) {
 			isGrounded = true;
-			if (looper) {
-				looper.enabled = false;
+			if (collisionSound) {
+				collisionSound.enabled = false;
 			}
 		}
 		else {
 			isGrounded = false;
-			if (looper) {
-				looper.enabled = true;
+			if (collisionSound) {
+				collisionSound.enabled = true;
 			}
 			if (!turtleAchievement)
 			{
@@ -229,8 +229,8 @@ public class Tank : MonoBehaviour
 			if (engineSound && engineSound.isPlaying) {
 				engineSound.Stop();
 			}
-			if (looper) {
-				looper.enabled = true;
+			if (collisionSound) {
+				collisionSound.enabled = true;
 			}
 		}
 		
@@ -368,7 +368,7 @@ public class Tank : MonoBehaviour
 			//perform the gun flash, sound, and projectile.
 			gunAnimation.enabled = true;
 			gunAnimation.Play("GunBarrelFire");
-			GameObject gunFlash = Object.Instantiate(gunExplosion, gunExplosion.transform.position, gunExplosion.transform.rotation) as GameObject;
+			GameObject gunFlash = Object.Instantiate(gunExplosion, gunExplosion.transform.position, gunExplosion.transform.rotation);
 			gunFlash.SetActive(true);
 			gunFlash.GetComponent<ParticleSystem>().Play();
 			PlayOneShot(gunSound, gunExplosion.transform.position);
@@ -379,7 +379,7 @@ public class Tank : MonoBehaviour
 			
 			isFiring = true;
 			if (projectilePrefab) {
-				GameObject missile = Object.Instantiate(projectilePrefab, projectilePrefab.transform.position, projectilePrefab.transform.rotation) as GameObject;
+				GameObject missile = Object.Instantiate(projectilePrefab, projectilePrefab.transform.position, projectilePrefab.transform.rotation);
 				//use the prefab's world scale as the projectile's initial scale
 				missile.transform.localScale = projectilePrefab.transform.lossyScale;
 				missile.SetActive(true);

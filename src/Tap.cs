@@ -20,7 +20,7 @@ public class Tap : MonoBehaviour {
     private AudioSource drainAudioSrc;
     private bool isOn; //water switch
     private bool sinkHasWater;
-    private Disassemble pipeTarget0; //water will be directed here when off, if it exists
+    private Disassemble drainTarget; //water will be directed here when off, if it exists
     private bool canOn = true;
     private bool stopperOn = true; //sink stopper mechanism
 
@@ -149,16 +149,16 @@ public class Tap : MonoBehaviour {
             }
         }
 
-        //if stopper is on, or there is no drain target, skip this and just make all the water go through pipeTarget1
+        //if stopper is on, or there is no drain target, skip this and just make all the water go through pipeTargets[0]
         if (!stopperOn && pipeTargets.Length > 1) {
-            //next turn on pipeTarget0 to run when water is off, but not if drain is disassembled
+            //next turn on drainTarget to run when water is off, but not if drain is disassembled
             //finds the first target that is not disassembled but the next one is
             for (int i = 1; i < pipeTargets.Length; i++) {
-                // pipeTarget0 ends on the first target whose successor is disassembled, or on the
+                // drainTarget ends on the first target whose successor is disassembled, or on the
                 // last target if none is. With [main, A, B, C] and C disassembled, it stops at B;
                 // with nothing disassembled it ends at C. Index 0 is never picked, and the loop
                 // assigns nothing unless there are at least two targets.
-                pipeTarget0 = pipeTargets[i];
+                drainTarget = pipeTargets[i];
                 if (i < pipeTargets.Length - 1 && pipeTargets[i + 1].GetDisassembled()) {
                     break;
                 }
@@ -166,11 +166,11 @@ public class Tap : MonoBehaviour {
 
             // The drain runs while the tap is on or the sink still holds water.
             waterDraining = isOn || sinkHasWater;
-            ParticleEmitter[] emitters = pipeTarget0.GetComponentsInChildren<ParticleEmitter>();
+            ParticleEmitter[] emitters = drainTarget.GetComponentsInChildren<ParticleEmitter>();
             foreach (ParticleEmitter emitter in emitters) {
                 emitter.emit = waterDraining;
             }
-            ParticleSystem[] particleSystems = pipeTarget0.GetComponentsInChildren<ParticleSystem>();
+            ParticleSystem[] particleSystems = drainTarget.GetComponentsInChildren<ParticleSystem>();
             foreach (ParticleSystem emitter in particleSystems) {
                 if (waterDraining) {
                     emitter.Play();
@@ -180,7 +180,7 @@ public class Tap : MonoBehaviour {
             }
         }
 
-        //finally, turn on pipeTarget1, which is the main water output pipe
+        //finally, turn on pipeTargets[0], which is the main water output pipe
         if (pipeTargets.Length > 0) {
             // The main output follows isOn only; the stopper never affects it.
             ParticleEmitter[] emitters = pipeTargets[0].GetComponentsInChildren<ParticleEmitter>();

@@ -61,12 +61,12 @@ public class TouchAnim : MonoBehaviour
         matColor = selectedColor;       // This is for the stationary part.
         dir = -1;
 
-        foreach (Transform ttt in transform)
+        foreach (Transform child in transform)
         {
-            TouchAnimLinked tttAnim = ttt.gameObject.GetComponent<TouchAnimLinked>();
-            if (tttAnim)
+            TouchAnimLinked childAnim = child.gameObject.GetComponent<TouchAnimLinked>();
+            if (childAnim)
             {
-                tttAnim.OnLinkedSelected(selectedColor);
+                childAnim.OnLinkedSelected(selectedColor);
             }
         }
     }
@@ -87,12 +87,12 @@ public class TouchAnim : MonoBehaviour
 
             GlowController.DeregisterObject(GetComponent<Renderer>());
 
-            foreach (Transform ttt in transform)
+            foreach (Transform child in transform)
             {
-                TouchAnimLinked tttAnim = ttt.gameObject.GetComponent<TouchAnimLinked>();
-                if (tttAnim)
+                TouchAnimLinked childAnim = child.gameObject.GetComponent<TouchAnimLinked>();
+                if (childAnim)
                 {
-                    tttAnim.OnLinkedDeselected();
+                    childAnim.OnLinkedDeselected();
                 }
             }
         }
@@ -102,20 +102,20 @@ public class TouchAnim : MonoBehaviour
     {
         if (selectedReferenceCount > 0 && highlightOnSelect)
         {
-            float ttt;
+            float channel;
             if(selectedColor == Color.green)
             {
-                ttt = matColor.g;
+                channel = matColor.g;
             }
             else
             {
-                ttt = matColor.r;
+                channel = matColor.r;
             }
-            if (ttt < 0.25)
+            if (channel < 0.25)
             {
                 dir = 1;
             }
-            else if (ttt > 0.8)
+            else if (channel > 0.8)
             {
                 dir = -1;
             }

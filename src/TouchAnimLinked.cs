@@ -50,20 +50,20 @@ public class TouchAnimLinked : MonoBehaviour
     {
         if (selectedReferenceCount > 0)
         {
-            float ttt;
+            float channel;
             if (selectedColor == Color.green)
             {
-                ttt = matColor.g;
+                channel = matColor.g;
             }
             else
             {
-                ttt = matColor.r;
+                channel = matColor.r;
             }
-            if (ttt < 0.25)
+            if (channel < 0.25)
             {
                 dir = 1;
             }
-            else if (ttt > 0.8)
+            else if (channel > 0.8)
             {
                 dir = -1;
             }
