@@ -336,9 +336,6 @@ namespace UnityEngine
             }
         }
 
-
-
-
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines)
@@ -357,7 +354,6 @@ namespace UnityEngine
         {
             invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
         }
-
 
         static void RunInvokes()
         {

@@ -505,7 +505,6 @@ namespace UnityEngine
         {
             Host.CancelInvoke(this, methodName);
         }
-
     }
 
     [AttributeUsage(AttributeTargets.Class)]

@@ -109,7 +109,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) { values[key] = value; }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteAll() { values.Clear(); }
-
     }
 
     // Each call writes a line to the console and raises Application.logMessageReceived.
